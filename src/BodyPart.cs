@@ -195,6 +195,32 @@ public class BodyPart {
     }
     return false;
   }
+  /// <summary>
+  /// Hit test of a circle against the segment, 6 units to each side as in collideWithPoint; hitPoint
+  /// is the segment's point nearest the centre.
+  /// </summary>
+  public bool collisionWithCircle(Vector2 center, float radius, ref Vector2 hitPoint){
+    Vector2 closest = closestDistanceWithPoint(center);
+    if((closest - center).magnitude >= radius + 6)
+      return false;
+    hitPoint = closest;
+    return true;
+  }
+  /// <summary>
+  /// Hit test of a rectangle (position is its top-left corner, height reaching downward) against
+  /// the segment's strip; hitPoint is the segment's point nearest the rectangle's centre.
+  /// </summary>
+  public bool collisionWithRectangle(Rect r, ref Vector2 hitPoint){
+    Vector2 start = getStartPosition();
+    float angle = DogController.angleFromDirection(direction);
+    Vector2 end = start + new Vector2(-Mathf.Sin(angle* Mathf.PI/180), Mathf.Cos(angle* Mathf.PI/180)) * length;
+    Rect strip = new Rect(Mathf.Min(start.x, end.x) - 6, Mathf.Max(start.y, end.y) + 6,
+                          Mathf.Abs(end.x - start.x) + 12, Mathf.Abs(end.y - start.y) + 12);
+    if(!rectOverlap(strip, r))
+      return false;
+    hitPoint = closestDistanceWithPoint(new Vector2(r.x + r.width / 2, r.y - r.height / 2));
+    return true;
+  }
   private bool valueInRange(float value, float min, float max){ 
     return (value >= min) && (value <= max);
   }

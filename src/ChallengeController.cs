@@ -227,6 +227,8 @@ public class ChallengeController : MonoBehaviour {
 		GameController.instance.dog.willBarkAfterChallenge = true;
 		SoundManager.getInstance().playSound("finish");
 		SoundManager.getInstance().fadeOutMusic(0.0f,0.15f);
+		PlayerPrefs.SetInt(GameController.levelParameters[GameController.getCurrentLevel().index].challenge, 1);
+		PlayerPrefs.Save();
 
 		// Only one achievement is reported per completion: the highest tier reached.
 		if (DogToyCollectible.getTotalCollectedToys() == 15) {

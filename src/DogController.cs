@@ -144,7 +144,8 @@ public class DogController : MonoBehaviour
     {
         CAMERA_FOCUS,
         IMPACT,
-        RETRACT
+        RETRACT,
+        WHITE_OUT
     }
     
     private int impactTimer = 0;

@@ -355,7 +355,7 @@ public class GameController : MonoBehaviour
 
 	public int getTotalGemsInLevel(int index)
 	{
-		return 9999999;
+		return totalGemsInLevels[index];
 	}
 
 	public Sprite[] mineSprites;

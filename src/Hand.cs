@@ -80,7 +80,7 @@ public class Hand : MonoBehaviour {
 		}
 	}
 
-	public void assign(float r, bool isFork){
+	public void assign(float r, bool isFork = false){
 		rotation = r;
 		if (isFork) {
 			SpriteRenderer sr = GetComponent<Renderer>() as SpriteRenderer;

@@ -182,7 +182,7 @@ public class Level : MonoBehaviour
 		}
 	}
 
-	public void setTile(int xT, int yT, bool borderTile, bool forceSingleTile = false, bool slicerRail = true, GameObject go = null, string flag = "default")
+	public void setTile(int xT, int yT, bool borderTile, bool forceSingleTile = false, bool slicerRail = true, GameObject obj = null, string name2 = "default")
 	{
 		tileMap[xT, yT] = new TILE();
 		
@@ -196,9 +196,9 @@ public class Level : MonoBehaviour
 		
 		tileMap[xT, yT].slicerRail = slicerRail;
 		
-		tileMap[xT, yT].go = go;
+		tileMap[xT, yT].go = obj;
 		
-		tileMap[xT, yT].flag = flag;
+		tileMap[xT, yT].flag = name2;
 		
 		if(borderTile)
 		{

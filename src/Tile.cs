@@ -13,6 +13,13 @@ public class Tile : MonoBehaviour
 	}
 	public SURFACE_PROPERTIES properties;
 	public int xT,yT;
+	//Size of a grid cell in world units
+	public const float TILE_RESOLUTION = 20f;
+
+	protected float round(float value)
+	{
+		return Mathf.Round(value);
+	}
 
 	public virtual void Start ()
 	{

@@ -1,0 +1,148 @@
+// Stand-in for the "Game" scene: GameController (its Awake builds the levels), the HUD and every popup under the camera,
+// the sky background, the impact effect, and the ad, share and cross-promotion objects.
+using UnityEngine;
+
+public static partial class Scenes
+{
+	// The UI is a child of the camera, so it follows the dog; at normal zoom its local units are world units, the view
+	// 2 * 160 tall. GameController.Awake puts the cog at the top-right corner and the extra buttons above the view (they
+	// slide down to y 140). Popups open at the centre; their buttons stay below y 100, clear of the extra buttons.
+	private static void buildGame()
+	{
+		Camera cam = beginScene();
+		Transform camT = cam.transform;
+
+		add<AdsManager>(obj("AdsManager", null, 0, 0));
+		add<AdListener>(obj("AdListener", null, 0, 0));
+		add<SocialShareListener>(obj("SocialShareListener", null, 0, 0));
+		add<CrossPromotion>(obj("CrossPromotion", null, 0, 0));
+
+		GameObject gcGo = obj("GameController", null, 0, 0, false);
+		GameController gc = gcGo.AddComponent<GameController>();
+		Prefabs.Fill(gc);
+		gc.soundManager = SoundManager.getInstance();
+		gc.transition = transition(camT, false);
+		gc.impact = sprite("impact", null, 0, 0);
+
+		Background sky = add<Background>(obj("sky", null, 0, -170));
+		sky.imgs = new GameObject[3];
+		for(int i = 0; i < 3; i++)
+		{
+			sky.imgs[i] = sprite("sky " + i, sky.transform, (i - 1) * sky.size, 0);
+		}
+		gc.skyBackground = sky;
+
+		UIController ui = add<UIController>(obj("ui", camT, 0, 0));
+		gc.ui = ui;
+		ui.uiDog = gc.transition.uiDog;
+		ui.cogButton = button("cog", ui.transform, 224, 144, 30, 30);
+		ui.gemCounter = sprite("gemCounter", ui.transform, -240, 160);
+		ui.gemCount = text("gemCount", ui.gemCounter.transform, 30, -16);
+		ui.challengeTimer = text("challengeTimer", ui.transform, 0, 120);
+		ui.hotdog = sprite("hotdog", ui.transform, 0, 0, false);
+		ui.timeOut = sprite("timeOut", ui.transform, 0, 0, false);
+		ui.darkBackground = sprite("darkBackground", ui.transform, 0, 0, false);
+
+		ExtraButtons extra = add<ExtraButtons>(obj("extraButtons", ui.transform, 0, 200));
+		extra.achievementsButton = button("achievements", extra.transform, -90, 0, 40, 40);
+		extra.shareButton = button("share", extra.transform, -30, 0, 40, 40);
+		extra.removeAdsButton = button("removeads", extra.transform, 30, 0, 40, 40);
+		extra.ralnozoButton = button("moregames", extra.transform, 90, 0, 40, 40);
+		ui.extraButtons = extra;
+
+		Tutorial tutorial = add<Tutorial>(sprite("tutorial", ui.transform, 0, -40));
+		tutorial.line = obj("line", tutorial.transform, 0, 0);
+		tutorial.lineMid = sprite("lineMid", tutorial.line.transform, 0, 0);
+		tutorial.lineEnd = sprite("lineEnd", tutorial.line.transform, 0, -1);
+		ui.tutorial = tutorial;
+		ui.tutorialKeys = add<TutorialKeys>(sprite("tutorialKeys", ui.transform, 0, -100));
+
+		ui.pauseMenu = pauseMenu(ui.transform);
+		ui.levelSelect = levelSelect(ui.transform);
+		ui.checkpoint = checkpoint(ui.transform);
+		ui.challengePopup = challengePopup(ui.transform);
+		ui.dogToysPopup = dogToysPopup(ui.transform);
+		ui.store = store(ui.transform);
+		ui.sharePopup = sharePopup(ui.transform);
+
+		toActivate.Add(gcGo);
+		endScene();
+	}
+
+	private static PauseMenu pauseMenu(Transform ui)
+	{
+		PauseMenu p = add<PauseMenu>(sprite("pauseMenu", ui, 0, 0));
+		p.resumeButton = button("resume", p.transform, 0, 50, 80, 40);
+		p.levelSelectButton = button("levelselect", p.transform, -60, -10, 40, 40);
+		p.dogToysButton = button("dogtoys", p.transform, 60, -10, 40, 40);
+		p.musicButton = button("music", p.transform, -60, -70, 40, 40);
+		p.soundButton = button("sound", p.transform, 0, -70, 40, 40);
+		p.homeButton = button("home", p.transform, 60, -70, 40, 40);
+		return p;
+	}
+
+	private static LevelSelect levelSelect(Transform ui)
+	{
+		LevelSelect l = add<LevelSelect>(sprite("levelSelect", ui, 0, 0));
+		l.leftButton = button("left", l.transform, -110, 0, 40, 40);
+		l.rightButton = button("right", l.transform, 110, 0, 40, 40);
+		l.goButton = button("go", l.transform, 0, -60, 80, 40);
+		l.closeButton = button("selectclose", l.transform, 120, 80, 30, 30);
+		l.levelNumber = text("levelNumber", l.transform, 0, 50);
+		l.gem = sprite("gem", l.transform, -50, 10);
+		l.gemNumber = text("gemNumber", l.transform, 0, 10);
+		l.symbol = sprite("symbol", l.transform, 60, 50);
+		return l;
+	}
+
+	private static Checkpoint checkpoint(Transform ui)
+	{
+		Checkpoint c = add<Checkpoint>(sprite("checkpoint", ui, 0, 16));
+		c.payButton = button("pay", c.transform, 60, -50, 60, 40);
+		c.gemCost = text("gemCost", c.transform, 60, -46);
+		c.watchAdGreyButton = sprite("watchad grey", c.transform, -60, -50);
+		c.watchAdButton = button("watchad", c.transform, -60, -50, 60, 40);
+		c.watchAdButton.gameObject.AddComponent<WatchAdButton>().watchGreyedOut = c.watchAdGreyButton;
+		c.closeButton = button("checkpointclose", c.transform, 100, 60, 30, 30);
+		return c;
+	}
+
+	private static ChallengePopup challengePopup(Transform ui)
+	{
+		ChallengePopup c = add<ChallengePopup>(sprite("challengePopup", ui, 0, 0));
+		c.watchGreyedOut = sprite("watch grey", c.transform, 0, -40);
+		c.watchButton = button("watch", c.transform, 0, -40, 80, 40);
+		c.watchButton.gameObject.AddComponent<WatchAdButton>().watchGreyedOut = c.watchGreyedOut;
+		c.closeButton = button("challengeclose", c.transform, 100, 70, 30, 30);
+		return c;
+	}
+
+	private static DogToysPopup dogToysPopup(Transform ui)
+	{
+		DogToysPopup d = add<DogToysPopup>(sprite("dogToysPopup", ui, 0, 0));
+		d.toys = new GameObject[15];
+		for(int i = 0; i < 15; i++)
+		{
+			d.toys[i] = sprite("toy " + i, d.transform, (i % 5 - 2) * 40, 40 - i / 5 * 40);
+		}
+		d.closeButton = button("toysclose", d.transform, 120, 80, 30, 30);
+		return d;
+	}
+
+	private static Store store(Transform ui)
+	{
+		// Opened over the checkpoint popup (pay with too few gems), so its buttons avoid that popup's.
+		Store s = add<Store>(sprite("store", ui, 0, 0));
+		s.buyButton = button("buy", s.transform, 0, -110, 80, 40);
+		s.closeButton = button("storeclose", s.transform, 150, 80, 30, 30);
+		return s;
+	}
+
+	private static SharePopup sharePopup(Transform ui)
+	{
+		SharePopup s = add<SharePopup>(sprite("sharePopup", ui, 0, 0));
+		s.shareButton = button("sharegems", s.transform, 0, -40, 80, 40);
+		s.closeButton = button("shareclose", s.transform, 120, 80, 30, 30);
+		return s;
+	}
+}
