@@ -6,7 +6,9 @@ public static partial class Scenes
 {
 	// The UI is a child of the camera, so it follows the dog; at normal zoom its local units are world units, the view
 	// 2 * 160 tall. GameController.Awake puts the cog at the top-right corner and the extra buttons above the view (they
-	// slide down to y 140). Popups open at the centre; their buttons stay below y 100, clear of the extra buttons.
+	// slide down to y 140). Popups open at the centre, and several can be open at once (the cog opens the pause menu over
+	// any of them, the store opens over the checkpoint popup), so every popup button has a cell of its own in a 45-unit
+	// grid (x -180..180, y 90..-135; the checkpoint popup sits 16 higher), none at the centre where swipes begin.
 	private static void buildGame()
 	{
 		Camera cam = beginScene();
@@ -43,7 +45,8 @@ public static partial class Scenes
 		ui.timeOut = sprite("timeOut", ui.transform, 0, 0, false);
 		ui.darkBackground = sprite("darkBackground", ui.transform, 0, 0, false);
 
-		ExtraButtons extra = add<ExtraButtons>(obj("extraButtons", ui.transform, 0, 200));
+		// Above the view and inactive until enter() slides it down.
+		ExtraButtons extra = add<ExtraButtons>(obj("extraButtons", ui.transform, 0, 200, false));
 		extra.achievementsButton = button("achievements", extra.transform, -90, 0, 40, 40);
 		extra.shareButton = button("share", extra.transform, -30, 0, 40, 40);
 		extra.removeAdsButton = button("removeads", extra.transform, 30, 0, 40, 40);
@@ -72,22 +75,22 @@ public static partial class Scenes
 	private static PauseMenu pauseMenu(Transform ui)
 	{
 		PauseMenu p = add<PauseMenu>(sprite("pauseMenu", ui, 0, 0));
-		p.resumeButton = button("resume", p.transform, 0, 50, 80, 40);
-		p.levelSelectButton = button("levelselect", p.transform, -60, -10, 40, 40);
-		p.dogToysButton = button("dogtoys", p.transform, 60, -10, 40, 40);
-		p.musicButton = button("music", p.transform, -60, -70, 40, 40);
-		p.soundButton = button("sound", p.transform, 0, -70, 40, 40);
-		p.homeButton = button("home", p.transform, 60, -70, 40, 40);
+		p.resumeButton = button("resume", p.transform, -180, 90, 36, 36);
+		p.levelSelectButton = button("levelselect", p.transform, -135, 90, 36, 36);
+		p.dogToysButton = button("dogtoys", p.transform, -90, 90, 36, 36);
+		p.musicButton = button("music", p.transform, -180, 45, 36, 36);
+		p.soundButton = button("sound", p.transform, -135, 45, 36, 36);
+		p.homeButton = button("home", p.transform, -90, 45, 36, 36);
 		return p;
 	}
 
 	private static LevelSelect levelSelect(Transform ui)
 	{
 		LevelSelect l = add<LevelSelect>(sprite("levelSelect", ui, 0, 0));
-		l.leftButton = button("left", l.transform, -110, 0, 40, 40);
-		l.rightButton = button("right", l.transform, 110, 0, 40, 40);
-		l.goButton = button("go", l.transform, 0, -60, 80, 40);
-		l.closeButton = button("selectclose", l.transform, 120, 80, 30, 30);
+		l.leftButton = button("left", l.transform, 0, 45, 36, 36);
+		l.rightButton = button("right", l.transform, 90, 45, 36, 36);
+		l.goButton = button("go", l.transform, 45, 0, 36, 36);
+		l.closeButton = button("selectclose", l.transform, 180, 90, 36, 36);
 		l.levelNumber = text("levelNumber", l.transform, 0, 50);
 		l.gem = sprite("gem", l.transform, -50, 10);
 		l.gemNumber = text("gemNumber", l.transform, 0, 10);
@@ -98,22 +101,22 @@ public static partial class Scenes
 	private static Checkpoint checkpoint(Transform ui)
 	{
 		Checkpoint c = add<Checkpoint>(sprite("checkpoint", ui, 0, 16));
-		c.payButton = button("pay", c.transform, 60, -50, 60, 40);
-		c.gemCost = text("gemCost", c.transform, 60, -46);
-		c.watchAdGreyButton = sprite("watchad grey", c.transform, -60, -50);
-		c.watchAdButton = button("watchad", c.transform, -60, -50, 60, 40);
+		c.payButton = button("pay", c.transform, -45, -61, 36, 36);
+		c.gemCost = text("gemCost", c.transform, -55, -61);
+		c.watchAdGreyButton = sprite("watchad grey", c.transform, -135, -61);
+		c.watchAdButton = button("watchad", c.transform, -135, -61, 36, 36);
 		c.watchAdButton.gameObject.AddComponent<WatchAdButton>().watchGreyedOut = c.watchAdGreyButton;
-		c.closeButton = button("checkpointclose", c.transform, 100, 60, 30, 30);
+		c.closeButton = button("checkpointclose", c.transform, 135, 74, 36, 36);
 		return c;
 	}
 
 	private static ChallengePopup challengePopup(Transform ui)
 	{
 		ChallengePopup c = add<ChallengePopup>(sprite("challengePopup", ui, 0, 0));
-		c.watchGreyedOut = sprite("watch grey", c.transform, 0, -40);
-		c.watchButton = button("watch", c.transform, 0, -40, 80, 40);
+		c.watchGreyedOut = sprite("watch grey", c.transform, -90, -90);
+		c.watchButton = button("watch", c.transform, -90, -90, 36, 36);
 		c.watchButton.gameObject.AddComponent<WatchAdButton>().watchGreyedOut = c.watchGreyedOut;
-		c.closeButton = button("challengeclose", c.transform, 100, 70, 30, 30);
+		c.closeButton = button("challengeclose", c.transform, 90, 90, 36, 36);
 		return c;
 	}
 
@@ -125,24 +128,23 @@ public static partial class Scenes
 		{
 			d.toys[i] = sprite("toy " + i, d.transform, (i % 5 - 2) * 40, 40 - i / 5 * 40);
 		}
-		d.closeButton = button("toysclose", d.transform, 120, 80, 30, 30);
+		d.closeButton = button("toysclose", d.transform, 45, 90, 36, 36);
 		return d;
 	}
 
 	private static Store store(Transform ui)
 	{
-		// Opened over the checkpoint popup (pay with too few gems), so its buttons avoid that popup's.
 		Store s = add<Store>(sprite("store", ui, 0, 0));
-		s.buyButton = button("buy", s.transform, 0, -110, 80, 40);
-		s.closeButton = button("storeclose", s.transform, 150, 80, 30, 30);
+		s.buyButton = button("buy", s.transform, 0, -135, 36, 36);
+		s.closeButton = button("storeclose", s.transform, 180, 45, 36, 36);
 		return s;
 	}
 
 	private static SharePopup sharePopup(Transform ui)
 	{
 		SharePopup s = add<SharePopup>(sprite("sharePopup", ui, 0, 0));
-		s.shareButton = button("sharegems", s.transform, 0, -40, 80, 40);
-		s.closeButton = button("shareclose", s.transform, 120, 80, 30, 30);
+		s.shareButton = button("sharegems", s.transform, 90, -90, 36, 36);
+		s.closeButton = button("shareclose", s.transform, 135, 45, 36, 36);
 		return s;
 	}
 }
