@@ -84,7 +84,7 @@ public static class Program
 		{
 			int i = GameController.currentLevelIndex;
 			s += " level " + i + (GameController.inChallenge ? " challenge" : "") + " gems " + gc.totalGems + " cp " + PlayerPrefs.GetInt("cp" + i);
-			if (gc.dog != null)
+			if (gc.dog != null && gc.dog.bodyParts.Count > 0)
 			{
 				Vector2 head = gc.dog.getHeadGridPosition();
 				s += " dog " + gc.dog.state + " head " + head.x + "," + head.y;

@@ -19,6 +19,9 @@ public abstract class GameTest : IDisposable
 		Player.Reset();
 		Player.errors.Clear();
 		Scenes.Install();
+		GameServices.ForceSignOut();
+		GameServices.purchasesPaid = false;
+		UnityEngine.Advertisements.Advertisement.result = UnityEngine.Advertisements.ShowResult.Finished;
 		Console.SetOut(output);
 	}
 

@@ -69,20 +69,29 @@ public static partial class Prefabs
 	}
 
 	// Pipe pieces are teleporters: the dog's probe may touch either piece of a mouth, checkTeleporter then finds the end.
+	// The collider fills only the back of the cell (local x 14..20): the exit point is at local (10, -20) and a segment
+	// leaving it must not touch its own pipe, or the dog is stuck at the exit.
 	private static void buildPipes()
 	{
 		foreach(string n in new[] { "pipe1", "pipe_red1" })
 		{
-			GameObject g = prefab(cell(n, "teleporter"));
+			GameObject g = prefab(pipe(n));
 			PipeEnd end = add<PipeEnd>(g);
 			end.smallCountdown = sprite("smallCountdown", g.transform, 10, -10, DECOR);
 			end.isRed = n == "pipe_red1";
 		}
-		prefab(cell("pipe2", "teleporter"));
-		GameObject red2 = prefab(cell("pipe_red2", "teleporter"));
+		prefab(pipe("pipe2"));
+		GameObject red2 = prefab(pipe("pipe_red2"));
 		GameObject bone = sprite("bone symbol", red2.transform, 10, -10, DECOR);
 		bone.GetComponent<SpriteRenderer>().enabled = false;
 		add<BoneSymbolOnPipe>(bone);
+	}
+
+	private static GameObject pipe(string name)
+	{
+		GameObject g = sprite(name, null, 0, 0, GROUND, "teleporter");
+		box(g, 6, 20, 17, -10);
+		return g;
 	}
 
 	// The pads span two cells (their own and the one on their left), placed at the boundary between them; the dog lands

@@ -24,8 +24,8 @@ namespace UnityEngine
 
 		public static void Reset()
 		{
-			foreach (GameObject go in sceneObjects)
-				go.destroyed = true;
+			foreach (GameObject go in sceneObjects.ToArray())
+				MarkDestroyed(go);
 			sceneObjects.Clear();
 			destroyQueue.Clear();
 			coroutines.Clear();
