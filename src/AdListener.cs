@@ -12,6 +12,8 @@ public class AdListener : MonoBehaviour
 		{
 			// Closing the popup lets the get-ready countdown run; the challenge unpauses when it starts.
 			GameController.instance.ui.challengePopup.deactivate();
+			// The popup locked its watch button for the ad; the next entry offers it again.
+			GameController.instance.ui.challengePopup.watchButton.setClickable(true);
 		}
 		else
 		{
@@ -25,6 +27,7 @@ public class AdListener : MonoBehaviour
 		{
 			// Same as the popup's close button.
 			GameController.instance.ui.challengePopup.deactivate();
+			GameController.instance.ui.challengePopup.watchButton.setClickable(true);
 			GameController.instance.unpauseGame();
 			GameController.instance.dog.state = DogController.STATE.HEAD_RETRACTING;
 		}

@@ -21,6 +21,7 @@ public abstract class GameTest : IDisposable
 		Scenes.Install();
 		GameServices.ForceSignOut();
 		GameServices.purchasesPaid = false;
+		SharePopup.waitingForReward = false;
 		UnityEngine.Advertisements.Advertisement.result = UnityEngine.Advertisements.ShowResult.Finished;
 		Console.SetOut(output);
 	}

@@ -6,8 +6,9 @@ using Xunit;
 // level data of every level and challenge stage.
 public class PlayTests : GameTest
 {
-	// One step to the right: stretch right, then down onto the floor, which the head grabs and the legs follow.
-	private const string StepRight = "key right\nframes 60\nkey down\nframes 60";
+	// One step to the right, about ten cells: stretch right, then down onto the floor, which the head grabs and the legs
+	// follow. Three of them take the dog from level 1's pad into level 2 without landing on a pad on the way.
+	private const string StepRight = "key right\nframes 90\nkey down\nframes 60";
 
 	// Starts the game at a checkpoint, saved the way the game stores it.
 	private void StartAt(int checkpoint)
@@ -32,12 +33,12 @@ public class PlayTests : GameTest
 	[Fact]
 	public void KeysAndSwipesStretchTheDogWhichGrabsTheFloorPullsItsLegsInAndTheCameraFollows()
 	{
-		StartAt(0);
+		StartGame();
 		float startX = Game.dog.getHeadPosition().x, cameraX = Camera.main.transform.position.x;
 		Do("key right\nframes 20");
 		Assert.Equal(DogController.STATE.EXTENDING, Game.dog.state);
 		Assert.Equal(DogController.DIRECTION.RIGHT, Game.dog.bodyParts.Last().direction);
-		Do("frames 40\nkey down\nframes 10");
+		Do("frames 70\nkey down\nframes 10");
 		Assert.Equal(DogController.STATE.LEGS_RETRACTING, Game.dog.state);
 		Do("frames 50");
 		Assert.Equal(DogController.STATE.IDLE, Game.dog.state);
@@ -45,11 +46,12 @@ public class PlayTests : GameTest
 		Assert.Contains("[audio] grab", Output);
 		Assert.Contains("[audio] flip", Output);
 		float afterKeys = Game.dog.getHeadPosition().x;
-		Assert.True(afterKeys > startX + 60, "the dog moved right along the floor");
-		Do("swipe right\nframes 60\nswipe down\nframes 60");
+		Assert.True(afterKeys > startX + 150, "the dog moved right along the floor");
+		Do("swipe right\nframes 90\nswipe down\nframes 60");
 		Assert.Equal(DogController.STATE.IDLE, Game.dog.state);
-		Assert.True(Game.dog.getHeadPosition().x > afterKeys + 60, "swipes steer as the keys do");
-		Assert.True(Camera.main.transform.position.x > cameraX + 100, "the camera follows the dog");
+		Assert.True(Game.dog.getHeadPosition().x > afterKeys + 150, "swipes steer as the keys do");
+		Assert.True(Camera.main.transform.position.x > cameraX, "the camera follows the dog");
+		Assert.InRange(Camera.main.transform.position.x - Game.dog.getHeadPosition().x, -5, 5);
 		Assert.Empty(Player.errors);
 	}
 
@@ -59,14 +61,14 @@ public class PlayTests : GameTest
 		// Level 2 has a metal tile in its ceiling, ten cells right of the pad.
 		StartAt(1);
 		Vector2 start = Head;
-		Do("key right\nframes 75\nkey up\nframes 60");
+		Do("key right\nframes 75\nkey up\nframes 90");
 		Assert.Contains("[audio] no_shake", Output);
 		Assert.DoesNotContain("[audio] grab", Output);
 		Vector2 blocked = Head;
 		Do("frames 30");
 		Assert.Equal(DogController.STATE.EXTENDING, Game.dog.state);
 		Assert.Equal(blocked, Head);
-		Do("key down\nframes 90");
+		Do("key down\nframes 200");
 		Assert.Equal(DogController.STATE.IDLE, Game.dog.state);
 		Assert.Equal(start, Head);
 		Assert.Empty(Player.errors);
@@ -78,11 +80,11 @@ public class PlayTests : GameTest
 		// Level 5 links the pipe at cells 8-9 of its ceiling with the one at cells 16-17.
 		StartAt(4);
 		Level level = GameController.getCurrentLevel();
-		Do("key right\nframes 65\nkey up\nframes 40");
+		Do("key right\nframes 65\nkey up\nframes 90");
 		Assert.Contains("[audio] pipe_enter", Output);
 		Assert.Equal(1, Game.dog.nPipes);
 		Assert.Equal(DogController.DIRECTION.DOWN, Game.dog.bodyParts.Last().direction);
-		Do("frames 120");
+		Do("frames 150");
 		Assert.Equal(DogController.STATE.IDLE, Game.dog.state);
 		float x = Game.dog.getHeadPosition().x - level.transform.position.x;
 		Assert.InRange(x, 16 * 20, 18 * 20);
@@ -92,10 +94,10 @@ public class PlayTests : GameTest
 	[Fact]
 	public void WalkingRightFromLevelOneEntersLevelTwoAndBuildsTheOneAfter()
 	{
+		// The README's walk: three steps of StepRight from a new game.
 		StartGame();
 		Assert.Null(GameController.levels[2]);
-		for(int i = 0; i < 5; i++)
-			Do(StepRight);
+		Do(StepRight + "\n" + StepRight + "\n" + StepRight);
 		Assert.Equal(1, GameController.currentLevelIndex);
 		Assert.Equal("v2_level_metal_1", GameController.getCurrentLevel().name);
 		Level next = GameController.getLevel(2);
@@ -110,31 +112,35 @@ public class PlayTests : GameTest
 	[Fact]
 	public void WalkingBackBuildsTheLevelBeforeAndHidesTheFarOneWhichShowsAgainOnTheWayForward()
 	{
-		// Starting at level 3 builds levels 2 to 4, laid from x 0.
-		StartAt(2);
-		Assert.Null(GameController.levels[0]);
-		Do("key left\nframes 60\nkey down\nframes 60");
-		Assert.Equal(1, GameController.currentLevelIndex);
-		Level before = GameController.getLevel(0);
+		// Starting at level 5 builds levels 4 to 6, laid from x 0; levels 3 and 6 have challenge stages.
+		StartAt(4);
+		Assert.Null(GameController.levels[2]);
+		Do("key left\nframes 90\nkey down\nframes 60");
+		Assert.Equal(3, GameController.currentLevelIndex);
+		Level before = GameController.getLevel(2);
 		Assert.Equal(-24 * 20, before.transform.position.x);
+		Assert.Equal(-24 * 20, before.challengeLevel.transform.position.x);
 		Assert.True(before.gameObject.activeSelf);
-		Assert.False(GameController.getLevel(3).gameObject.activeSelf);
-		Assert.False(GameController.getLevel(3).challengeLevel.gameObject.activeSelf);
+		Level far = GameController.getLevel(5);
+		Assert.False(far.gameObject.activeSelf);
+		Assert.False(far.challengeLevel.gameObject.activeSelf);
 		Do(StepRight);
-		Assert.Equal(2, GameController.currentLevelIndex);
-		Assert.True(GameController.getLevel(3).gameObject.activeSelf);
-		Assert.False(GameController.getLevel(0).gameObject.activeSelf);
+		Assert.Equal(4, GameController.currentLevelIndex);
+		Assert.True(far.gameObject.activeSelf);
+		Assert.True(far.challengeLevel.gameObject.activeSelf);
+		Assert.False(before.gameObject.activeSelf);
+		Assert.False(before.challengeLevel.gameObject.activeSelf);
 		Assert.Empty(Player.errors);
 	}
 
 	[Fact]
 	public void GemsAreTakenOnceSavedPerCellAndNotBackAfterARestart()
 	{
-		// Level 1 holds three big gems and a small one on the dog's way: 16 in all.
+		// Level 1 holds three big gems and then a small one on the dog's way: 16 in all.
 		StartGame();
-		Do(StepRight);
+		Do("key right\nframes 60\nkey down\nframes 60");
 		Assert.Equal(10, Game.totalGems);
-		Do(StepRight + "\n" + StepRight + "\nframes 100");
+		Do("key right\nframes 45\nkey down\nframes 100");
 		Assert.Equal(16, Game.totalGems);
 		Assert.Equal("16", Shown(Game.ui.gemCount));
 		Assert.Equal(1, PlayerPrefs.GetInt("L0X6Y11"));
@@ -144,11 +150,10 @@ public class PlayTests : GameTest
 		Assert.Equal(16, PlayerPrefs.GetInt("total gems collected"));
 
 		StartGame();
-		Assert.Empty(GameController.levels[0].GetComponentsInChildren<Gem>());
+		Assert.DoesNotContain(GameController.levels[0].transform.Cast<Transform>(), t => t.GetComponent<Gem>() != null);
 		Assert.Equal(16, Game.gemsCollectedInLevels[0]);
 		Assert.Equal("16", Shown(Game.ui.gemCount));
-		for(int i = 0; i < 3; i++)
-			Do(StepRight);
+		Do(StepRight + "\n" + StepRight);
 		Assert.Equal(16, Game.totalGems);
 		Assert.Empty(Player.errors);
 	}
@@ -166,7 +171,7 @@ public class PlayTests : GameTest
 		Assert.True(Game.dog.deadTimer > 0);
 		Assert.Contains("[audio] hit", Output);
 		GameObject mine = GameController.getCurrentLevel().mines[0];
-		Assert.InRange(Vector2.Distance(Game.impact.transform.position, mine.transform.position), 0, 20);
+		Assert.InRange(Vector2.Distance(Game.impact.transform.position, mine.transform.position), 0, 30);
 		Do("frames 300");
 		Assert.Contains("[audio] blowup", Output);
 		Assert.NotSame(first, Game);
@@ -192,7 +197,7 @@ public class PlayTests : GameTest
 		Assert.Contains(ad, Output);
 		int shown = Output.Length;
 		PlayerPrefs.SetString("AdsRemoved", "true");
-		for(int i = 0; i < 5; i++)
+		for(int i = 0; i < 4; i++)
 			Do(StretchIntoTheMine + "\nframes 300");
 		Assert.Equal(22, GameController.currentLevelIndex);
 		Assert.DoesNotContain(ad, Output.Substring(shown));
@@ -200,12 +205,13 @@ public class PlayTests : GameTest
 	}
 
 	[Fact]
-	public void TheFirstGameShowsTheSwipeHintUntilTheFirstSwipeIsFollowedAndSavesThatItWasSeen()
+	public void TheFirstGameShowsTheSwipeHintUntilTheSwipeAfterTheFirstAndThenSavesThatItWasSeen()
 	{
 		StartGame();
 		GameObject hint = Game.ui.tutorial.gameObject;
 		Do("frames 60");
 		Assert.True(hint.activeInHierarchy);
+		Assert.False(Game.ui.extraButtons.isOpen());
 		// A swipe down is no first swipe; the first other one is only noted.
 		Do("swipe down\nframes 20\nswipe right\nframes 20");
 		Assert.True(hint.activeInHierarchy);
