@@ -9,7 +9,7 @@ public static class Program
 	{
 		Scenes.Install();
 		Application.LoadLevel("TitleScreen");
-		Player.Frame();
+		Player.Frames(2);
 		Console.WriteLine(Status());
 		string line;
 		while (!Player.quit && (line = Console.ReadLine()) != null)

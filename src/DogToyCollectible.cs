@@ -73,7 +73,6 @@ public class DogToyCollectible : Tile {
 		if (collectTimer == 0 && GameController.instance.dog.deadTimer == 0) {
 			collectTimer = 1;
 			glow.SetActive(false);
-			GameController.getCurrentLevel().gameObject.GetComponent<ChallengeController>().challengeAccomplished();
 			// The count is read before collectToy saves this toy, so 14, 9 and 4 mean this pickup
 			// makes 15, 10 and 5.
 			if (getToyCollected(toyIndex) == false){
@@ -88,6 +87,7 @@ public class DogToyCollectible : Tile {
 				}
 			}
 			collectToy(toyIndex);
+			GameController.getCurrentLevel().gameObject.GetComponent<ChallengeController>().challengeAccomplished();
 		}
 	}
 

@@ -121,6 +121,8 @@ public class CheckpointChallengeTests : GameTest
 	[Fact]
 	public void WatchingTheAdOpensTheChallengeAndReachingTheToyAccomplishesIt()
 	{
+		// Four toys found before: this one is the fifth.
+		Store("toy collected1", 1, "toy collected2", 1, "toy collected3", 1, "toy collected4", 1);
 		StartAtLevel2();
 		BoneSymbolOnPipe bone = GameController.getCurrentLevel().boneSymbol;
 		Assert.Same(bone.toyNotCollected, bone.GetComponent<SpriteRenderer>().sprite);
@@ -139,6 +141,7 @@ public class CheckpointChallengeTests : GameTest
 		Assert.Contains("[audio] finish", Output);
 		Assert.Equal(1, PlayerPrefs.GetInt("v2_extra_1_easy"));
 		Assert.True(PlayerPrefs.HasKey("toy collected0"));
+		Assert.Contains("achievement unlocked: SS_DD_COLLECT_5_TOYS", Output);
 		Do("key down\nframes 200");
 		Assert.False(GameController.inChallenge);
 		Assert.Equal(2, GameController.currentLevelIndex);

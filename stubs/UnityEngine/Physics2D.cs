@@ -41,7 +41,8 @@ namespace UnityEngine
 		internal override Vector2 Closest(Vector2 p)
 		{
 			Vector2 c = center, d = p - c;
-			return d.magnitude <= Reach ? p : c + d.normalized * Reach;
+			float m = d.magnitude;
+			return m <= Reach ? p : c + d * (Reach / m);
 		}
 		internal override float Reach { get { Vector3 s = transform.lossyScale; return radius * Math.Max(Math.Abs(s.x), Math.Abs(s.y)); } }
 	}

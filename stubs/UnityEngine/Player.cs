@@ -223,7 +223,6 @@ namespace UnityEngine
 		public static float timeScale = 1;
 		public static int frameCount;
 		public static float deltaTime { get { return Player.inFixedUpdate ? 0.02f : timeScale / 60f; } }
-		public static float unscaledDeltaTime { get { return 1 / 60f; } }
 	}
 
 	public static class Application
@@ -242,7 +241,6 @@ namespace UnityEngine
 			PlayerPrefs.Save();
 			Player.quit = true;
 		}
-		public static void OpenURL(string url) { Console.WriteLine("[browser] opens " + url); }
 	}
 
 	public static class Debug
