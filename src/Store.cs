@@ -2,7 +2,7 @@ using UnityEngine;
 
 /// <summary>
 /// Gem shop, opened when the player cannot pay for a checkpoint. Buying goes through the platform
-/// purchase; gems are credited only when it reports a payment.
+/// purchase.
 /// </summary>
 public class Store : MonoBehaviour
 {
