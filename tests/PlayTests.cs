@@ -184,6 +184,15 @@ public class PlayTests : GameTest
 	}
 
 	[Fact]
+	public void PaintSplatsOfTheSlicerOnLevel25GoBackToTheirPoolSoItNeverRunsOut()
+	{
+		// The slicer lays a splat every sixth step and throws blobs that splat on the walls.
+		StartAt(24);
+		Do("frames 2000");
+		Assert.Empty(Player.errors);
+	}
+
+	[Fact]
 	public void DeathsBringAnInterstitialEveryFewRestartsButNoneOnceAdsAreRemoved()
 	{
 		const string ad = "[ads] an interstitial ad is shown";

@@ -165,8 +165,8 @@ public static partial class Prefabs
 		p.dropletPrefs = particlePrefs("droplet", 3, 2, 0, true, false, false);
 		p.topDropletPrefs = particlePrefs("top droplet", 3, 2, 0, true, false, false);
 		p.sideDropletPrefs = particlePrefs("side droplet", 3, 2, 0, true, false, false);
-		p.splatPrefs = particlePrefs("splat", 3, 2, 0, true, false, false);
-		p.crusherSplatPrefs = particlePrefs("crusher splat", 3, 2, 0, true, false, false);
+		p.splatPrefs = particlePrefs("splat", 3, 2, 90, true, false, false);
+		p.crusherSplatPrefs = particlePrefs("crusher splat", 3, 2, 90, true, false, false);
 		p.sparklePrefs = particlePrefs("sparkle", 2, 2, 0, false, true, false);
 		p.pinkHeartSmokePrefs = particlePrefs("pink heart smoke", 1, 2, 0, false, true, false);
 		p.blueHeartSmokePrefs = particlePrefs("blue heart smoke", 1, 2, 0, false, true, false);
