@@ -155,20 +155,49 @@ public class MenuTests : GameTest
 		Assert.Empty(Player.errors);
 	}
 
+	// The boss fight, played with the keys from the last checkpoint. Each slice's reveal opens its doors and wakes a
+	// cupcake; the dog pushes the cupcake's cherry bomb to the slice's heart and pulls back before it blows.
+	private const string OverTheCakeToTheDoors = "key up\nframes 90\nkey right\nframes 250\nkey down\nframes 140";
+	private const string BombDownThenAlongTheFloorToHeart0 = "key right\nframes 58\nkey up\nframes 120\nkey left\nframes 17\nkey down\nframes 70\n"
+		+ "key right\nframes 14\nkey down\nframes 100\nkey left\nframes 150\nkey right\nframes 450";
+	private const string AboveCupcake1 = "key right\nframes 24\nkey up\nframes 210";
+	private const string BombDownThenLeftToCover2 = "key down\nframes 34\nkey up\nframes 40\nkey right\nframes 20\nkey down\nframes 120\n"
+		+ "key up\nframes 18\nkey left\nframes 182\nkey right\nframes 700";
+	// In the top slice: cupcake 0's bomb along row 7 past the yellow door, down onto the wafers, then over them to the hearts.
+	private const string BombOverTheWafers = "key left\nframes 13\nkey down\nframes 48\nkey right\nframes 16\nkey down\nframes 11\nkey left\nframes 101\nkey right";
+	private const string FirstBombOfTheTopSlice = "key left\nframes 33\nkey up\nframes 41\nkey left\nframes 53\nkey up\nframes 90\n" + BombOverTheWafers
+		+ "\nframes 178\nkey down\nframes 240";
+	private const string SecondBombOfTheTopSlice = "key right\nframes 52\nkey up\nframes 41\nkey left\nframes 53\nkey up\nframes 180\n" + BombOverTheWafers;
+
 	[Fact]
-	public void BossFightStartsOnTheLastCheckpointAndTheEndingShowsGemPercentAndToys()
+	public void BossFightIsWonWithTheKeysAndTheEndingShowsGemPercentAndToys()
 	{
-		Store("last cp", 49, "cp49", 2, "total gems collected", 200, "toy collected0", 1, "toy collected7", 1);
+		Store("last cp", 49, "cp49", 2, "has seen tutorial", 1, "total gems collected", 206, "toy collected0", 1, "toy collected7", 1);
 		StartGame();
+		Level level = GameController.getCurrentLevel();
+		BossCake boss = level.bossCake;
 		Assert.Equal(49, GameController.currentLevelIndex);
-		Assert.NotNull(GameController.getLevel(49).bossCake);
-		Do("key right\nframes 60");
-		Assert.True(Game.cameraPanForBoss);
+		Door green = level.doors.Find(d => d.colour == DoorButton.COLOUR.GREEN);
+		Door pink = level.doors.Find(d => d.colour == DoorButton.COLOUR.PINK);
+		Door yellow = level.doors.Find(d => d.colour == DoorButton.COLOUR.YELLOW);
+		float greenShut = green.transform.localPosition.y, pinkShut = pink.transform.localPosition.y, yellowShut = yellow.transform.localPosition.y;
+		Do(OverTheCakeToTheDoors);
 		Assert.Contains("[audio] music_boss", Output);
-		Assert.Equal(206, PlayerPrefs.GetInt("total gems collected"));
-		// What BossCake does once the top slice has fallen.
-		Game.transition.fadeIn("Ending", true, false, 0.08f);
-		Do("frames 100");
+		Assert.True(green.transform.localPosition.y > greenShut, "slice 0 opens the green door");
+		Assert.Equal(pinkShut, pink.transform.localPosition.y);
+		Do(BombDownThenAlongTheFloorToHeart0);
+		Assert.False(boss.hearts[0].activeSelf);
+		Do(AboveCupcake1);
+		Assert.True(pink.transform.localPosition.y > pinkShut, "slice 1 opens the pink door");
+		Assert.Equal(greenShut, green.transform.localPosition.y);
+		Do(BombDownThenLeftToCover2);
+		Assert.False(boss.hearts[1].activeSelf);
+		Assert.True(yellow.transform.localPosition.y > yellowShut, "slice 2 opens the yellow door");
+		Assert.True(boss.heartCoveredByWaffle(2) && boss.heartCoveredByWaffle(3));
+		Do(FirstBombOfTheTopSlice);
+		Assert.True(boss.hearts[2].activeSelf && boss.hearts[3].activeSelf, "the covered hearts held");
+		Assert.False(boss.heartCoveredByWaffle(2) || boss.heartCoveredByWaffle(3));
+		Do(SecondBombOfTheTopSlice + "\nframes 700");
 		Assert.Equal("Ending", Application.loadedLevelName);
 		Ending ending = (Ending)Object.FindObjectOfType(typeof(Ending));
 		Do("frames 600\ntap tap\nframes 150");

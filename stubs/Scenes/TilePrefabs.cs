@@ -264,7 +264,10 @@ public static partial class Prefabs
 	}
 
 	// The cake of the last level: three slices behind covers (solid until revealed), a heart and a stand per slice (two on
-	// the top one), the groom and the bride on top, and anchors where leaves and petals fly from.
+	// the top one), the groom and the bride on top, and anchors where leaves and petals fly from. The bottom slice stands
+	// on the floor (local y 0 to 40, as BossCake.collisionWithDog's kill boxes): each collapse drops the cake 40, so the
+	// slice on the floor is always rows 10-11, where revealSlice lays cream and wafers. Heart 1 sits beside the top slice,
+	// where a bomb can reach it; hearts 2 and 3 end up under the wafers (within heartCoveredByWaffle's 15 units).
 	private static void buildBossCake()
 	{
 		GameObject g = prefab(obj("boss_cake", null, 0, 0, DECOR));
@@ -272,8 +275,8 @@ public static partial class Prefabs
 		Transform t = g.transform;
 		boss.hearts = new GameObject[4];
 		boss.stands = new GameObject[4];
-		float[] heartX = { 100, 100, 80, 120 };
-		float[] heartY = { 60, 100, 140, 140 };
+		float[] heartX = { 100, 150, 80, 120 };
+		float[] heartY = { 20, 60, 110, 110 };
 		for(int i = 0; i < 4; i++)
 		{
 			boss.stands[i] = sprite("stand " + i, t, heartX[i], heartY[i] - 14, DECOR);
@@ -283,9 +286,9 @@ public static partial class Prefabs
 		Transform[] anchors = new Transform[3];
 		for(int i = 0; i < 3; i++)
 		{
-			boss.covers[i] = sprite("cover " + i, t, 100, 60 + i * 40);
+			boss.covers[i] = sprite("cover " + i, t, 100, 20 + i * 40);
 			box(boss.covers[i], 160 - i * 40, 40, 0, 0);
-			anchors[i] = obj("slice anchor " + i, t, 100, 60 + i * 40).transform;
+			anchors[i] = obj("slice anchor " + i, t, 100, 20 + i * 40).transform;
 		}
 		boss.lowSliceSmallPetals = boss.lowSliceBigPetals = boss.lowSliceSmallLeaves = boss.lowSliceBigLeaves = new[] { anchors[0], anchors[0] };
 		boss.midSliceSmallPetals = boss.midSliceBigPetals = boss.midSliceSmallLeaves = boss.midSliceBigLeaves = new[] { anchors[1], anchors[1] };
@@ -296,7 +299,7 @@ public static partial class Prefabs
 
 	private static CharacterOnCake character(string name, Transform cake, float x, CharacterOnCake.TYPE type, BossCake boss)
 	{
-		GameObject g = sprite(name, cake, x, 170, DECOR);
+		GameObject g = sprite(name, cake, x, 130, DECOR);
 		CharacterOnCake c = add<CharacterOnCake>(g);
 		c.type = type;
 		c.cake = boss;
