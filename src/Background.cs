@@ -73,7 +73,9 @@ public class Background : MonoBehaviour {
 				currentRightSprite = sprites.Length-1;
 			}
 
-			imgs[indexRight].GetComponent<SpriteRenderer>().sprite = sprites[currentRightSprite];
+			// currentRightSprite now belongs to the new rightmost image, so the image moved to the
+			// left takes the sprite two before it.
+			imgs[indexRight].GetComponent<SpriteRenderer>().sprite = sprites[(currentRightSprite + sprites.Length - 2) % sprites.Length];
 			imgs[indexRight].transform.position+=new Vector3(-size * 3,0,0);
 			imgs[0].transform.position+=new Vector3(size,0,0);
 			imgs[1].transform.position+=new Vector3(size,0,0);

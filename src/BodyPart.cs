@@ -236,8 +236,8 @@ public class BodyPart {
 
 
   /// <summary>
-  /// Clamps the point onto the segment's line between start and start + length. A point exactly on
-  /// an end value matches no branch and gives Vector2.zero, as does an unknown direction.
+  /// Clamps the point onto the segment's line between start and start + length; a point exactly on
+  /// an end value gives that end. An unknown direction gives Vector2.zero.
   /// </summary>
   public Vector2 closestDistanceWithPoint(Vector2 point){
     Vector2 dogStart = getStartPosition();
@@ -245,33 +245,33 @@ public class BodyPart {
     if(direction == DogController.DIRECTION.UP){
       if(point.y > dogStart.y && point.y < dogStart.y + length)
         return new Vector2(dogStart.x, point.y);
-      if(point.y > dogStart.y + length)
+      if(point.y >= dogStart.y + length)
         return new Vector2(dogStart.x, dogStart.y + length);
-      if(point.y < dogStart.y)
+      if(point.y <= dogStart.y)
         return new Vector2(dogStart.x, dogStart.y);
     }
     if(direction == DogController.DIRECTION.DOWN){
         if(point.y < dogStart.y && point.y > dogStart.y - length)
         return new Vector2(dogStart.x, point.y);
-      if(point.y > dogStart.y)
+      if(point.y >= dogStart.y)
         return new Vector2(dogStart.x, dogStart.y);
-      if(point.y < dogStart.y - length)
+      if(point.y <= dogStart.y - length)
         return new Vector2(dogStart.x, dogStart.y - length);
     }
     if(direction == DogController.DIRECTION.RIGHT){
         if(point.x > dogStart.x && point.x < dogStart.x + length)
         return new Vector2(point.x, dogStart.y);
-      if(point.x > dogStart.x + length)
+      if(point.x >= dogStart.x + length)
         return new Vector2(dogStart.x + length, dogStart.y);
-      if(point.x < dogStart.x)
+      if(point.x <= dogStart.x)
         return new Vector2(dogStart.x, dogStart.y);
     }
     if(direction == DogController.DIRECTION.LEFT){
         if(point.x < dogStart.x && point.x > dogStart.x - length)
         return new Vector2(point.x, dogStart.y);
-      if(point.x > dogStart.x)
+      if(point.x >= dogStart.x)
         return new Vector2(dogStart.x, dogStart.y);
-      if(point.x < dogStart.x - length)
+      if(point.x <= dogStart.x - length)
         return new Vector2(dogStart.x - length, dogStart.y);
     }
     return Vector2.zero;

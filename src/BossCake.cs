@@ -723,8 +723,8 @@ public class BossCake : MonoBehaviour
             }
 
             // A hit counts within 40 units of the heart, and only on the hearts that belong to the
-            // current slice.
-            if (new Vector2(
+            // current slice and are still up.
+            if (hearts[i].activeInHierarchy && new Vector2(
                 hearts[i].transform.position.x - pos.x,
                 hearts[i].transform.position.y - pos.y).magnitude < 40)
             {

@@ -76,6 +76,15 @@ public class BreakableBlock : Tile
             GetComponent<SpriteRenderer>().enabled = true;
             GetComponent<BoxCollider2D>().enabled = true;
             impactEffect.SetActive(false);
+            // Debris still flying goes back to the particle pool, as it would at frame 120.
+            for (int i = 0; particles != null && i < particles.Length; i++)
+            {
+                if (particles[i] != null)
+                {
+                    Particles.getSharedInstance().removeParticle(particles[i]);
+                }
+            }
+            particles = null;
             destroyTimer = 0;
         }
     }

@@ -69,6 +69,8 @@ public class ChallengePopup : MonoBehaviour
 
 	public void deactivate()
 	{
+		// A popup closed during its open animation must be able to open again.
+		openTimer = 0;
 		gameObject.SetActive(false);
 	}
 }

@@ -105,6 +105,8 @@ public class Checkpoint : MonoBehaviour
 	}
 	public void close()
 	{
+		// A popup closed during its open animation must be able to open again.
+		openTimer = 0;
 		gameObject.SetActive(false);
 	}
 	public bool isOpen()

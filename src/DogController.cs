@@ -1068,12 +1068,12 @@ public class DogController : MonoBehaviour
         legs.transform.rotation = q;
 
         // A buffered swipe is retried every step as auto. It expires once the timer reaches 14,
-        // which is 13 retries, but is kept alive during BOUNCE_SQUASH.
+        // which is 13 retries, but is kept alive during BOUNCE_SQUASH and expires after it.
         if (bufferSwipeTimer > 0)
         {
             bufferSwipeTimer++;
             swipe(bufferSwipe,true);
-            if (bufferSwipeTimer == 14 && state != STATE.BOUNCE_SQUASH) 
+            if (bufferSwipeTimer >= 14 && state != STATE.BOUNCE_SQUASH) 
             {
                 bufferSwipeTimer = 0;
             }

@@ -66,6 +66,8 @@ public class DogToysPopup : MonoBehaviour
 
 	public void deactivate()
 	{
+		// A popup closed during its open animation must be able to open again.
+		openTimer = 0;
 		gameObject.SetActive(false);
 	}
 }

@@ -30,7 +30,7 @@ public class Door : Tile {
 		yT = yt;
 		// For rotations of 90 and 270 the pivot sits one tile off, so the grid cell is moved back
 		// onto the door's own tile.
-		rotation = (int)transform.eulerAngles.z;
+		rotation = (int)Mathf.Round(transform.eulerAngles.z) % 360;
 		if (rotation == 90) {
 			yT --;
 		}
@@ -43,10 +43,15 @@ public class Door : Tile {
 	void FixedUpdate () 
 	{
 		// Linking waits until the level has finished building, because the neighbouring door tiles
-		// must already be registered in the grid.
+		// must already be registered in the grid. Only the head tile links: a piece with a door tile
+		// above it (or to its left at 90) is linked by that head, whichever runs first.
 		if (level.building == false && levelIsBuilding) {
 			levelIsBuilding = false;
-			linkOtherTileDoors();
+			Level.TILE before = rotation == 0 ? level.getTile(xT, yT - 1) : (rotation == 90 ? level.getTile(xT - 1, yT) : null);
+			Door head = (before == null || before.go == null) ? null : before.go.GetComponent<Door>();
+			if (head == null || head.rotation != rotation) {
+				linkOtherTileDoors();
+			}
 		}
 
 		// When the game is frozen, the door stops moving but linking still takes place.

@@ -27,10 +27,10 @@ public class FreeGemsPad : Tile
 			return;
 		}
 		// Sign animation of 20 frames, each shown two ticks; on frames 0 and 10 it holds for 8
-		// ticks before continuing.
+		// ticks before continuing, counted on the frame's first tick only.
 		int frame = timer / 2 % 20;
-		if(frame == 0 ||
-		   frame == 10)
+		if((frame == 0 ||
+		   frame == 10) && timer % 2 == 0)
 		{
 			pauseTimer++;
 			if(pauseTimer == 8)

@@ -101,7 +101,7 @@ public class Hand : MonoBehaviour {
 		if(clang == null)
 			return;
 		clang.SetActive(true);
-		clang.transform.localPosition = knifeCenter.transform.localPosition + transform.localPosition;	
+		clang.transform.position = knifeCenter.position;	
 		clangTimer = 1;
 		if(level == GameController.getCurrentLevel()){
 			SoundManager.getInstance().playSound("hand_clang", 0.3f, false);

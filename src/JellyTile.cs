@@ -8,9 +8,9 @@ public class JellyTile : Tile {
 	
 	public override void Start () {
 		base.Start ();	
-		// rotation is the z angle truncated to an int; only 0, 90, 180 and 270 deflect anything in
-		// bounceDirection.
-		rotation = (int)transform.eulerAngles.z;
+		// rotation is the z angle rounded to a whole degree in 0..359; only 0, 90, 180 and 270
+		// deflect anything in bounceDirection.
+		rotation = (int)Mathf.Round(transform.eulerAngles.z) % 360;
 	}
 
 	void FixedUpdate () {

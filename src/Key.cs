@@ -84,6 +84,7 @@ public class Key : MonoBehaviour {
 
 	public void resetForChallenge(){
 		GetComponent<SpriteRenderer>().enabled = true;
+		keyCollect.SetActive(false);
 		collectTimer = 0;
 	}
 }

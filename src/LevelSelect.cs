@@ -51,6 +51,8 @@ public class LevelSelect : MonoBehaviour
 
 	public void deactivate()
 	{
+		// A popup closed during its open animation must be able to open again.
+		openTimer = 0;
 		gameObject.SetActive(false);
 	}
 	private void updateGraph()
@@ -71,7 +73,7 @@ public class LevelSelect : MonoBehaviour
 		// Display number is 1 plus the count of checkpoint levels before this one.
 		int checkPointNumber = getCheckpointDisplayNumber(levelSelected);
 		levelNumber.setStringValue(checkPointNumber.ToString());
-		// First and last both return the same level, so the gem total covers one level.
+		// The gem totals cover every level from this checkpoint to the one before the next.
 		int firstLevelInsideCheckpoint = getFirstLevelForCheckpoint(checkPointNumber - 1);
 		int lastLevelInsideCheckpoint = getLastLevelForCheckpoint(checkPointNumber - 1);
 		int totalGemsInCheckpoint = 0;
@@ -207,9 +209,20 @@ public class LevelSelect : MonoBehaviour
 		}
 		return level - 1;
 	}
+	/// <summary>
+	/// The level before the next checkpoint found; without one, the checkpoint's own level.
+	/// </summary>
 	public static int getLastLevelForCheckpoint(int cp)
 	{
-		return getFirstLevelForCheckpoint(cp);
+		int first = getFirstLevelForCheckpoint(cp);
+		for(int i = first + 1; i < GameController.instance.checkpoints.Length; ++i)
+		{
+			if(GameController.instance.checkpoints[i] > 0)
+			{
+				return i - 1;
+			}
+		}
+		return first;
 	}
 	/// <summary>
 	/// True when no later level has value 2.

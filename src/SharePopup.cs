@@ -64,6 +64,8 @@ public class SharePopup : MonoBehaviour
 	}
 	public void close()
 	{
+		// A popup closed during its open animation must be able to open again.
+		openTimer = 0;
 		gameObject.SetActive(false);
 	}
 }

@@ -176,12 +176,10 @@ public class SoundManager : MonoBehaviour {
 		if( GameServices.IsAdDisplayed() == true ){
 			return;
 		}
-		#if UNITY_EDITOR
 		if (!sounds.ContainsKey(clipName))
 		{
 			return;
 		}
-		#endif
 		// Set the clip and play the sound
 		AudioClip clip = sounds[clipName];
 		if( clip == lastSoundPlayed && lastSoundTimer < 8){
@@ -200,12 +198,10 @@ public class SoundManager : MonoBehaviour {
 	 
 	public void stopSound (string clipName)
 	{
-		#if UNITY_EDITOR
 		if (!sounds.ContainsKey(clipName))
 		{
 			return;
 		}
-		#endif
 		AudioClip comparisonClip = sounds[clipName];
 		
 		for (int i = 0; i < MAX_SOUNDS; i++)
@@ -224,12 +220,10 @@ public class SoundManager : MonoBehaviour {
 		{
 			return false;
 		}
-		#if UNITY_EDITOR
 		if (!musics.ContainsKey(musicName))
 		{
 			return false;
 		}
-		#endif
 		AudioClip newMusicClip = musics[musicName];
 
 		musicCurrentVolume = v;

@@ -28,10 +28,10 @@ public class Tile : MonoBehaviour
 		yT = -(int) this.transform.localPosition.y / 20;
 
 		// Rotated tiles pivot into a neighbouring cell, so the index is pulled back one. The
-		// angles are compared exactly, so near-90 or near-270 values get no correction.
-		if (transform.eulerAngles.z == 90)
+		// angles are rounded first, so near-90 or near-270 values get the correction too.
+		if (round(transform.eulerAngles.z) == 90)
 			yT--;
-		else if (transform.eulerAngles.z == 270)
+		else if (round(transform.eulerAngles.z) == 270)
 			xT--;
 
 

@@ -63,6 +63,12 @@ public class CheckpointChallengeTests : GameTest
 		Do("tap storeclose\ntap checkpointclose");
 		Assert.False(Game.ui.checkpoint.isOpen());
 		Assert.Equal(1, PlayerPrefs.GetInt("cp1"));
+		// Closed while it still grows in, the popup opens again on the next landing.
+		Do("key up\nframes 100\nkey down");
+		for(int i = 0; i < 150 && !Game.ui.checkpoint.isOpen(); i++)
+			Do("frames 1");
+		Do("tap checkpointclose\nframes 30");
+		Assert.False(Game.ui.checkpoint.isOpen());
 
 		foreach(ShowResult result in new[] { ShowResult.Skipped, ShowResult.Failed })
 		{

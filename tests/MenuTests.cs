@@ -125,6 +125,19 @@ public class MenuTests : GameTest
 	}
 
 	[Fact]
+	public void ACheckpointsGemTotalsCoverItsLevelsUpToTheNextCheckpoint()
+	{
+		// No checkpoint is seen on levels 1 to 3, so checkpoint 1 holds levels 0 to 3: 16 + 11 + 8 + 9 gems.
+		Store("last cp", 5, "cp0", 2, "cp5", 2, "gems collected0", 3, "gems collected2", 4);
+		StartGame();
+		Do("tap cog\ntap levelselect\nframes 20\ntap left\ntap left");
+		LevelSelect select = Game.ui.levelSelect;
+		Assert.Equal("1", Shown(select.levelNumber));
+		Assert.Equal("A7B44", Shown(select.gemNumber));
+		Assert.Empty(Player.errors);
+	}
+
+	[Fact]
 	public void EscapeClosesLevelSelectWithoutOpeningThePauseMenu()
 	{
 		StartGame();
@@ -207,6 +220,25 @@ public class MenuTests : GameTest
 		Assert.Equal("2", Shown(ending.totalToys));
 		Do("tap tap\nframes 150");
 		Assert.Equal("TitleScreen", Application.loadedLevelName);
+		Assert.Empty(Player.errors);
+	}
+
+	// A second bomb at heart 0 while its slice falls finds the heart gone and brings down no other slice.
+	[Fact]
+	public void ABombAtAHeartAlreadyDownLeavesTheNextSliceStanding()
+	{
+		Store("last cp", 49, "cp49", 2, "has seen tutorial", 1);
+		StartGame();
+		BossCake boss = GameController.getCurrentLevel().bossCake;
+		Do(OverTheCakeToTheDoors);
+		Vector2 heart0 = boss.hearts[0].transform.position;
+		boss.checkForHits(heart0);
+		Assert.False(boss.hearts[0].activeSelf);
+		Do("frames 140");
+		boss.checkForHits(heart0);
+		Do("frames 200");
+		Assert.Same(boss, GameController.getCurrentLevel().bossCake);
+		Assert.True(boss.stands[1].activeSelf && boss.hearts[1].activeSelf);
 		Assert.Empty(Player.errors);
 	}
 }

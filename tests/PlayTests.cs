@@ -183,6 +183,27 @@ public class PlayTests : GameTest
 		Assert.Empty(Player.errors);
 	}
 
+	// The sky wraps its end image round to the other end as it drifts; the three images always show neighbouring sprites.
+	[Fact]
+	public void TheSkyKeepsItsSpritesInOrderWhicheverWayItWraps()
+	{
+		StartGame();
+		Background sky = Game.skyBackground;
+		// A fast drift to the right wraps the right image round to the left a few times; a drift back wraps them the other way.
+		sky.speed = 40;
+		Do("frames 40");
+		sky.speed = -40;
+		for(int frame = 0; frame < 40; frame++)
+		{
+			Do("frames 1");
+			int[] shown = sky.imgs.OrderBy(i => i.transform.position.x)
+				.Select(i => System.Array.IndexOf(sky.sprites, i.GetComponent<SpriteRenderer>().sprite)).ToArray();
+			Assert.Equal((shown[0] + 1) % sky.sprites.Length, shown[1]);
+			Assert.Equal((shown[1] + 1) % sky.sprites.Length, shown[2]);
+		}
+		Assert.Empty(Player.errors);
+	}
+
 	[Fact]
 	public void PaintSplatsOfTheSlicerOnLevel25GoBackToTheirPoolSoItNeverRunsOut()
 	{

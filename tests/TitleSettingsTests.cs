@@ -107,6 +107,10 @@ public class TitleSettingsTests : GameTest
 	public void SoundAndMusicOffSilenceTheGame()
 	{
 		Load("TitleScreen");
+		// A name missing from the tables plays nothing.
+		SoundManager.getInstance().playSound("no such sound");
+		SoundManager.getInstance().stopSound("no such sound");
+		Assert.False(SoundManager.getInstance().playMusic("no such music"));
 		Do("frames 200\ntap cog\ntap sound\ntap music\ntap back");
 		int mark = Output.Length;
 		Do("tap play\nframes 150");
