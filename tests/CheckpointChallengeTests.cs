@@ -3,8 +3,8 @@ using UnityEngine;
 using UnityEngine.Advertisements;
 using Xunit;
 
-// Doghouse checkpoints (J9), challenge stages (J11), the extra buttons (J14), the free-gems pad (J15) and achievements
-// (J18), with the rewarded-ad and remove-ads rules they rest on.
+// Doghouse checkpoints, challenge stages, the extra buttons, the free-gems pad and achievements,
+// with the rewarded-ad and remove-ads rules they rest on.
 public class CheckpointChallengeTests : GameTest
 {
 	// Levels are counted from 0, as GameController.currentLevelIndex. From level 0's pad along the floor, collecting its

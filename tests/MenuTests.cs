@@ -2,7 +2,7 @@ using System.Text.RegularExpressions;
 using UnityEngine;
 using Xunit;
 
-// Pause menu, level select, dog toys popup, the boss level and the ending (J10, J12, J13, J17).
+// Pause menu, level select, dog toys popup, the boss level and the ending.
 public class MenuTests : GameTest
 {
 	// What a TextComponent shows: its active glyphs, each a blank sprite named after its index in the number font.
@@ -76,7 +76,7 @@ public class MenuTests : GameTest
 		Assert.Empty(Player.errors);
 	}
 
-	// Issue 5's walk: title, game, the dog moving over the ground of level 1, pause menu, level select, back.
+	// Title, game, the dog moving over the ground of level 1, pause menu, level select, back.
 	[Fact]
 	public void LevelSelectOpensFromThePauseMenuAndCloseResumes()
 	{

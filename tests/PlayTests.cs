@@ -2,7 +2,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-// Playing a level: steering (J5), level streaming (J6), gems (J7), hazards and death (J8), the tutorial (J16), and the
+// Playing a level: steering, level streaming, gems, hazards and death, the tutorial, and the
 // level data of every level and challenge stage.
 public class PlayTests : GameTest
 {

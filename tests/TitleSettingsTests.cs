@@ -13,7 +13,7 @@ public class TitleSettingsTests : GameTest
 		return GameObject.Find(name) != null;
 	}
 
-	// J2: the cog opens settings; the toggles apply at once and are saved; Back closes.
+	// The cog opens settings; the toggles apply at once and are saved; Back closes.
 	[Fact]
 	public void SettingsTogglesAreSavedAndBackCloses()
 	{
@@ -88,7 +88,7 @@ public class TitleSettingsTests : GameTest
 		Assert.Empty(Player.errors);
 	}
 
-	// J3: the sign-in button signs in, then out (either order, the stand-in's state outlives a test); Back asks and quits.
+	// The sign-in button signs in, then out (either order, the stand-in's state outlives a test); Back asks and quits.
 	[Fact]
 	public void SignInButtonTogglesAndBackQuits()
 	{
@@ -102,7 +102,7 @@ public class TitleSettingsTests : GameTest
 		Assert.Empty(Player.errors);
 	}
 
-	// J19: sound and music turned off in the settings stay silent into the game.
+	// Sound and music turned off in the settings stay silent into the game.
 	[Fact]
 	public void SoundAndMusicOffSilenceTheGame()
 	{

@@ -145,7 +145,7 @@ public static partial class Prefabs
 		return g;
 	}
 
-	// Pool sources in the numbers the callers index (ref/prefabs.md section 3); sprite pools make repeat objects per sprite.
+	// Pool sources in the numbers the callers index; sprite pools make repeat objects per sprite.
 	private static GameObject buildParticles()
 	{
 		GameObject g = obj("particles", null, 0, 0, DECOR);

@@ -1,5 +1,5 @@
-// Stand-in for the prefab assets of GameController.prefabs, found by name by GameController.getPrefab: the names of
-// shared/ref/prefabs.md 1a and 1b and the tile names the level files use, with the components, children, tags,
+// Stand-in for the prefab assets of GameController.prefabs, found by name by GameController.getPrefab: the names the
+// scripts ask it for and the tile names the level files use, with the components, children, tags,
 // colliders and field values their scripts read.
 using System.Collections.Generic;
 using UnityEngine;
