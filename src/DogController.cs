@@ -369,8 +369,7 @@ public class DogController : MonoBehaviour
             // or onBump here.
             if (priorityCollider != null && priorityCollider.gameObject.tag == "teleporter")
             {
-                COLLISION_TYPE type = checkTeleporter();
-                return type;
+                return checkTeleporter();
             }
 
             if (t != null)
@@ -532,9 +531,9 @@ public class DogController : MonoBehaviour
 
     private COLLISION_TYPE checkTeleporter()
     {
-        PipeEnd PA = null;
+        PipeEnd enteredPipe = null;
 
-        PipeEnd PB = null;
+        PipeEnd exitPipe = null;
         
         // The entered pipe is the first pipe end whose exit lies within 40 units of the head. Exit
         // positions are local to the level and get shifted by the level's x and y.
@@ -549,60 +548,60 @@ public class DogController : MonoBehaviour
             
             if (dist < 40)
             {
-                PA = GameController.getCurrentLevel().pipes[i];
-                PB = PA.otherEnd;
+                enteredPipe = GameController.getCurrentLevel().pipes[i];
+                exitPipe = enteredPipe.otherEnd;
                 break;
             }
         }
         
-        if (PA != null)
+        if (enteredPipe != null)
         {
             // A pipe already holding part of the body blocks the head.
-            if (PA.isFull)
+            if (enteredPipe.isFull)
             {
                 return COLLISION_TYPE.CANT_GRAB;
             }
-            PA.isFull = true;
+            enteredPipe.isFull = true;
             nPipes++;
             SoundManager.getInstance().playSound("pipe_enter", .35f);
         }
 
-        if (PB != null)
+        if (exitPipe != null)
         {
             BodyPart bodyPart = new BodyPart();
             bodyParts.Add(bodyPart);
             
             // Only the level's x offset is added here, unlike the search above, which also adds y.
-            Vector2 pipePartExitPosition = (Vector2) PB.getExitPosition() + new Vector2(GameController.getCurrentLevel().transform.position.x, 0f) ;
+            Vector2 pipePartExitPosition = exitPipe.getExitPosition() + new Vector2(GameController.getCurrentLevel().transform.position.x, 0f) ;
             bodyParts[bodyParts.Count - 1].create(
                 new Vector3(pipePartExitPosition.x, pipePartExitPosition.y,
                             bodyParts[bodyParts.Count - 2].getEndPosition(0).z),
-                PB.direction, BORDER_SIZE, DIRECTION.LEFT,this);
+                exitPipe.direction, BORDER_SIZE, DIRECTION.LEFT,this);
 
-            bodyParts[bodyParts.Count - 2].enteringPipe = PA;
-            bodyParts[bodyParts.Count - 2].exitingPipe = PB;
+            bodyParts[bodyParts.Count - 2].enteringPipe = enteredPipe;
+            bodyParts[bodyParts.Count - 2].exitingPipe = exitPipe;
             
             lastPipeBodyPart = bodyParts.Count - 1;
             noCameraLimitTimer = 1;
-            PB.isFull = true;
+            exitPipe.isFull = true;
             // A negative swipeTimer delays turns after teleporting. From -3 it takes 9 steps to
             // reach the swipeTimer >= 6 gate in swipe().
             swipeTimer = -3;
-            transform.position = bodyParts[bodyParts.Count - 1].getEndPosition(-3f);
+            transform.position = bodyParts[bodyParts.Count - 1].getEndPosition(-BORDER_SIZE);
 
             return COLLISION_TYPE.TELEPORT;
         }
 
-        // Reached only when PA has no otherEnd. A red pipe then routes the head into the challenge
+        // Reached only when enteredPipe has no otherEnd. A red pipe then routes the head into the challenge
         // room, 340 units above or below pipes[0]'s exit.
-        if (PA.isRed && GameController.levelParameters[GameController.currentLevelIndex].challenge != null)
+        if (enteredPipe.isRed && GameController.levelParameters[GameController.currentLevelIndex].challenge != null)
         {
             GameController.inChallenge = true;
 
             BodyPart bodyPart = new BodyPart();
             bodyParts.Add(bodyPart);
             
-            Vector2 pipePartExitPosition = (Vector2) GameController.getCurrentLevel().pipes[0].getExitPosition() + new Vector2(GameController.getCurrentLevel().transform.position.x, 0f) ;
+            Vector2 pipePartExitPosition = GameController.getCurrentLevel().pipes[0].getExitPosition() + new Vector2(GameController.getCurrentLevel().transform.position.x, 0f) ;
 
             if (GameController.levelParameters[GameController.currentLevelIndex].challengeIsDown)
             {
@@ -621,7 +620,7 @@ public class DogController : MonoBehaviour
                 );
             }
 
-            bodyParts[bodyParts.Count - 2].enteringPipe = PA;
+            bodyParts[bodyParts.Count - 2].enteringPipe = enteredPipe;
             bodyParts[bodyParts.Count - 2].exitingPipe = GameController.getCurrentLevel().pipes[0];
             
             lastPipeBodyPart = bodyParts.Count - 1;
@@ -1184,7 +1183,7 @@ public class DogController : MonoBehaviour
     private void grabTileReposition(Vector3 pos, Collider2D col, bool outsideReposition = true)
     {
         
-        GameObject a = col.gameObject;
+        GameObject tileObject = col.gameObject;
         float x = pos.x;
         float y = pos.y;
         float distance = 2f;
@@ -1193,54 +1192,54 @@ public class DogController : MonoBehaviour
         
         if (bodyParts[bodyParts.Count - 1].direction == DIRECTION.UP)
         {
-            y = a.transform.position.y - 20;
+            y = tileObject.transform.position.y - Tile.TILE_RESOLUTION;
             distance = Mathf.Abs(y - bodyParts[bodyParts.Count - 1].getStartPosition(0).y) - FIRST_SECTION_LENGTH;
-            if (pos.x < a.transform.position.x + 7)
+            if (pos.x < tileObject.transform.position.x + 7)
             {
-                shiftOffset = new Vector2(a.transform.position.x + 7 - pos.x, 0);
+                shiftOffset = new Vector2(tileObject.transform.position.x + 7 - pos.x, 0);
             }
-            else if (pos.x > a.transform.position.x + 20 - 7)
+            else if (pos.x > tileObject.transform.position.x + Tile.TILE_RESOLUTION - 7)
             {
-                shiftOffset = new Vector2(a.transform.position.x + 20 - 7 - pos.x, 0);
+                shiftOffset = new Vector2(tileObject.transform.position.x + Tile.TILE_RESOLUTION - 7 - pos.x, 0);
             }
         }
         else if (bodyParts[bodyParts.Count - 1].direction == DIRECTION.DOWN)
         {
-            y = a.transform.position.y;
+            y = tileObject.transform.position.y;
             distance = Mathf.Abs(y - bodyParts[bodyParts.Count - 1].getStartPosition(0).y) - FIRST_SECTION_LENGTH;
-            if (pos.x < a.transform.position.x + 7)
+            if (pos.x < tileObject.transform.position.x + 7)
             {
-                shiftOffset = new Vector2(a.transform.position.x + 7 - pos.x, 0);
+                shiftOffset = new Vector2(tileObject.transform.position.x + 7 - pos.x, 0);
             }
-            else if (pos.x > a.transform.position.x + 20 - 7)
+            else if (pos.x > tileObject.transform.position.x + Tile.TILE_RESOLUTION - 7)
             {
-                shiftOffset = new Vector2(a.transform.position.x + 20 - 7 - pos.x, 0);
+                shiftOffset = new Vector2(tileObject.transform.position.x + Tile.TILE_RESOLUTION - 7 - pos.x, 0);
             }
         }
         else if (bodyParts[bodyParts.Count - 1].direction == DIRECTION.RIGHT)
         {
-            x = a.transform.position.x;
+            x = tileObject.transform.position.x;
             distance = Mathf.Abs(x - bodyParts[bodyParts.Count - 1].getStartPosition(0).x) - FIRST_SECTION_LENGTH;
-            if (pos.y < a.transform.position.y - 20 + 7)
+            if (pos.y < tileObject.transform.position.y - Tile.TILE_RESOLUTION + 7)
             {
-                shiftOffset = new Vector2(0, a.transform.position.y - 20 + 7 - pos.y);
+                shiftOffset = new Vector2(0, tileObject.transform.position.y - Tile.TILE_RESOLUTION + 7 - pos.y);
             }
-            else if (pos.y > a.transform.position.y - 7)
+            else if (pos.y > tileObject.transform.position.y - 7)
             {
-                shiftOffset = new Vector2(0, a.transform.position.y  - 7- pos.y);
+                shiftOffset = new Vector2(0, tileObject.transform.position.y  - 7- pos.y);
             }
         }
         else if (bodyParts[bodyParts.Count - 1].direction == DIRECTION.LEFT)
         {
-            x = a.transform.position.x + 20;
+            x = tileObject.transform.position.x + Tile.TILE_RESOLUTION;
             distance = Mathf.Abs(x - bodyParts[bodyParts.Count - 1].getStartPosition(0).x) - FIRST_SECTION_LENGTH;
-            if (pos.y < a.transform.position.y - 20 + 7)
+            if (pos.y < tileObject.transform.position.y - Tile.TILE_RESOLUTION + 7)
             {
-                shiftOffset = new Vector2(0, a.transform.position.y - 20 + 7 - pos.y);
+                shiftOffset = new Vector2(0, tileObject.transform.position.y - Tile.TILE_RESOLUTION + 7 - pos.y);
             }
-            else if (pos.y > a.transform.position.y - 7)
+            else if (pos.y > tileObject.transform.position.y - 7)
             {
-                shiftOffset = new Vector2(0, a.transform.position.y  - 7- pos.y);
+                shiftOffset = new Vector2(0, tileObject.transform.position.y  - 7- pos.y);
             }
         }
 
@@ -2264,7 +2263,7 @@ public class DogController : MonoBehaviour
         else if (startOrientation == DIRECTION.RIGHT)
         {
             d = d - 1;
-            if (d == 0)
+            if (d == DIRECTION.NONE)
             {
                 d = DIRECTION.LEFT;
             }
@@ -2315,8 +2314,8 @@ public class DogController : MonoBehaviour
         Vector2 pos = getHeadPosition();
         // 20-unit grid with a 10-unit offset. The int cast truncates toward zero. For example, x =
         // 55 gives (45) / 20 = 2.25, so 2. Negative coordinates round up.
-        pos.x = (int)((pos.x - 10) / 20);
-        pos.y = (int)((pos.y - 10) / 20);
+        pos.x = (int)((pos.x - 10) / Tile.TILE_RESOLUTION);
+        pos.y = (int)((pos.y - 10) / Tile.TILE_RESOLUTION);
 
         return pos;
     }
@@ -2389,14 +2388,14 @@ public class DogController : MonoBehaviour
 
         float x = (max + min) / 2;
         //	Reajusting just so the head is always visible on screen (towards the end of the trail)
-        float by =getHeadPosition().x  - x;
+        float headOffsetFromCenter =getHeadPosition().x  - x;
 
         // Keeps the head at least 140 units inside either screen edge.
-        if (by > GameController.currentWidth/2 - 140f) 
+        if (headOffsetFromCenter > GameController.currentWidth/2 - 140f) 
         {
              x = getHeadPosition().x - GameController.currentWidth/2 + 140f;
         }
-        else if (by < -GameController.currentWidth/2 + 140f) 
+        else if (headOffsetFromCenter < -GameController.currentWidth/2 + 140f) 
         {
             x = getHeadPosition().x + GameController.currentWidth/2 - 140f;
         }
@@ -2442,8 +2441,7 @@ public class DogController : MonoBehaviour
     private Vector2 getScreenCoordonates()
     {
         // x is relative to the camera centre, but y is the raw world y.
-        Vector2 p = new Vector2( transform.position.x - Camera.main.transform.position.x, transform.position.y);
-        return p;
+        return new Vector2( transform.position.x - Camera.main.transform.position.x, transform.position.y);
     }
 
     // Update is called once per frame
@@ -2514,8 +2512,8 @@ public class DogController : MonoBehaviour
         float dist = 0;
         if (Input.touchCount > 0)
         {
-            Vector2 a = Input.GetTouch(0).position - touchSwipeStartPos;
-            dist = a.magnitude;
+            Vector2 touchOffset = Input.GetTouch(0).position - touchSwipeStartPos;
+            dist = touchOffset.magnitude;
         }
 
         //	Base direction on interval of travelling
@@ -2647,7 +2645,7 @@ public class DogController : MonoBehaviour
 
         DIRECTION lastDir = bodyParts[0].direction;
 
-        float a = angleFromDirection(lastDir) + 180;
+        float angle = angleFromDirection(lastDir) + 180;
 
         
 
@@ -2658,7 +2656,7 @@ public class DogController : MonoBehaviour
 
         startOrientation = bodyParts[0].direction;
 
-        Quaternion q = Quaternion.Euler(new Vector3(0, 0, a));
+        Quaternion q = Quaternion.Euler(new Vector3(0, 0, angle));
         for (int i = 0; i < bodyParts[0].layers.Length; i++)
         {
             bodyParts[0].layers[i].mid.transform.rotation = q;

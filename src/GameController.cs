@@ -547,8 +547,8 @@ public class GameController : MonoBehaviour
 			// A pending share is credited on pause without confirmation.
 			if(SharePopup.waitingForReward)
 			{
-				SocialShareListener test = (SocialShareListener)FindObjectOfType(typeof(SocialShareListener));
-				test.Shared("");//Assume everything worked.
+				SocialShareListener shareListener = (SocialShareListener)FindObjectOfType(typeof(SocialShareListener));
+				shareListener.Shared("");//Assume everything worked.
 				SharePopup.waitingForReward = false;
 			}
 		}
@@ -592,7 +592,7 @@ public class GameController : MonoBehaviour
 			{
 				levelString = "levels/" + levelParameters[buildIndex].challenge;
 			}
-			TextAsset textAsset = (TextAsset)Resources.Load(levelString, typeof(TextAsset)) as TextAsset;
+			TextAsset textAsset = (TextAsset)Resources.Load(levelString, typeof(TextAsset));
 			xmlDoc.LoadXml(textAsset.text);  
 		}
 
@@ -746,8 +746,8 @@ public class GameController : MonoBehaviour
 		string[] tileSeparator = new string[] { "," };
 		string[] tiles = layerXml.Split(tileSeparator, System.StringSplitOptions.None);
 		
-		int j = 0;
-		int i = 0;
+		int cursorY = 0;
+		int cursorX = 0;
 		Tile tile;
 		for(int k = 0; k < tiles.Length; k++)
 		{
@@ -806,19 +806,19 @@ public class GameController : MonoBehaviour
 				{
 					tile = new Tile {
 						type = curType,
-						xT = i,
-						yT = j,
+						xT = cursorX,
+						yT = cursorY,
 						rotation = rotation,
 						flipped = flipped
 					};
 
 					thisLayer.Add(tile);
 				}
-				i++;
-				if(i >= w)
+				cursorX++;
+				if(cursorX >= w)
 				{
-					i = 0;
-					j--;
+					cursorX = 0;
+					cursorY--;
 				}
 			}
 		}
@@ -880,12 +880,12 @@ public class GameController : MonoBehaviour
 				levelComp.metalTiles.Add(tileObj);
 				
 				
-				levelComp.setTile(xT,-yT,false,false,true,obj:tileObj, name2:"metal");
+				levelComp.setTile(xT,-yT,false,false,true,go:tileObj, flag:"metal");
 			}
 
 			else if (name.StartsWith("back"))
 			{
-				string end = name.Substring(0,4);
+				string prefix = name.Substring(0,4);
 				GameObject tileObj = createAutoTile(2, name, flipped);
 				tileObj.transform.parent = level.transform;
 				tileObj.transform.localPosition = new Vector3(xT * 20, yT * 20, 40);
@@ -922,7 +922,7 @@ public class GameController : MonoBehaviour
 				
 					rollerPin.GetComponent<RollingPin>().assignPos(xT, -yT);
 					
-					levelComp.setTile(xT,-yT,false,false,false,obj:rollerPin, name2:"default");
+					levelComp.setTile(xT,-yT,false,false,false,go:rollerPin, flag:"default");
 
 					levelComp.pathEntities.Add(rollerPin.GetComponent<RollingPin>());
 				}
@@ -964,7 +964,7 @@ public class GameController : MonoBehaviour
 					sparkler.transform.parent = level.transform;
 					sparkler.transform.localPosition = new Vector3(xT * 20 + 10, yT * 20 - 10, 16);
 					sparkler.transform.Rotate(new Vector3(0,0,rotate));
-					levelComp.setTile(xT,-yT,false,false,false,obj:sparkler, name2:"sparkler stick");
+					levelComp.setTile(xT,-yT,false,false,false,go:sparkler, flag:"sparkler stick");
 				}
 			}
 			else if (name == "mine")
@@ -1000,7 +1000,7 @@ public class GameController : MonoBehaviour
 				{
 					breakable.GetComponent<BreakableBlock>().setType(2);
 				}
-				level.GetComponent<Level>().setTile(xT,-yT,false,false,false,obj:breakable, name2:"default");
+				level.GetComponent<Level>().setTile(xT,-yT,false,false,false,go:breakable, flag:"default");
 
 			}
 
@@ -1073,13 +1073,13 @@ public class GameController : MonoBehaviour
 
 			else if (name == "dice_blade")
 			{
-				GameObject jaw = GameObject.Instantiate(getPrefab(name));
-				jaw.transform.parent = level.transform;
-				jaw.transform.localPosition = new Vector3(xT * 20 + 0, yT * 20 + 0, 15);
+				GameObject blade = GameObject.Instantiate(getPrefab(name));
+				blade.transform.parent = level.transform;
+				blade.transform.localPosition = new Vector3(xT * 20 + 0, yT * 20 + 0, 15);
 
-				DiceBlade jawsComp = jaw.GetComponent<DiceBlade>();
-				jawsComp.assignPos(xT, -yT);
-				levelComp.pathEntities.Add(jawsComp);
+				DiceBlade bladeComp = blade.GetComponent<DiceBlade>();
+				bladeComp.assignPos(xT, -yT);
+				levelComp.pathEntities.Add(bladeComp);
 			}
 
 			else if (name.StartsWith("slicer_ctrl"))
@@ -1088,7 +1088,7 @@ public class GameController : MonoBehaviour
 				sc.transform.parent = level.transform;
 				sc.transform.localPosition = new Vector3(xT * 20 + 0, yT * 20 + 0, 15);
 				
-				levelComp.setTile(xT,-yT,false,false,true,obj:sc, name2:"default");
+				levelComp.setTile(xT,-yT,false,false,true,go:sc, flag:"default");
 				levelComp.slicerControllers.Add(sc.transform.GetChild(0).GetComponent<SlicerController>());
 			}
 			else if (name.StartsWith("slicer"))
@@ -1314,7 +1314,7 @@ public class GameController : MonoBehaviour
 				block.transform.parent = level.transform;
 				block.transform.localPosition = new Vector3(xT * 20, yT * 20, 10);
 
-				level.GetComponent<Level>().setTile(xT,-yT,false,false,false,obj:block, name2:"default");
+				level.GetComponent<Level>().setTile(xT,-yT,false,false,false,go:block, flag:"default");
 
 				block.transform.Rotate(new Vector3(0,0,rotate));
 
@@ -1328,7 +1328,7 @@ public class GameController : MonoBehaviour
 				block.transform.parent = level.transform;
 				block.transform.localPosition = new Vector3(xT * 20, yT * 20, 10);
 
-				level.GetComponent<Level>().setTile(xT,-yT,false,false,false,obj:block, name2:"default");
+				level.GetComponent<Level>().setTile(xT,-yT,false,false,false,go:block, flag:"default");
 
 				block.transform.Rotate(new Vector3(0,0,rotate));
 
@@ -1964,36 +1964,36 @@ public class GameController : MonoBehaviour
 	/// </summary>
 	public GameObject createAutoTile(int type, string name, bool flipped = false)
 	{
-		string num = string.Empty;
+		string spriteNumber = string.Empty;
 		
 		Sprite[] tileList = null;
 		GameObject tileObj = null;
 
 		if(type == 1)
 		{
-			num = name.Remove(0, 6);
+			spriteNumber = name.Remove(0, 6);
 			tileList = groundSprites;
 			tileObj = GameObject.Instantiate(tile2_pref);
 		}
 		if(type == 2)
 		{
-			num = name.Remove(0, 4);
+			spriteNumber = name.Remove(0, 4);
 			tileList = backgroundSprites;
 			tileObj = GameObject.Instantiate(backTile_pref);
 		}
 
-		int end = int.Parse(num);
-		end--;
-		if(end > tileList.Length-1)
-			end = tileList.Length-1;
+		int spriteIndex = int.Parse(spriteNumber);
+		spriteIndex--;
+		if(spriteIndex > tileList.Length-1)
+			spriteIndex = tileList.Length-1;
 		SpriteRenderer rendererComp = (tileObj.GetComponent("SpriteRenderer") as SpriteRenderer);
-		rendererComp.sprite = tileList[end];
+		rendererComp.sprite = tileList[spriteIndex];
 		return tileObj;
 	}
 
 	public GameObject createCakeWallBackTile(Level level, int xT, int yT, bool forceSingleTile = false)
 	{
-		GameObject tileObj = (GameObject)Instantiate(tile2_pref);
+		GameObject tileObj = Instantiate(tile2_pref);
 
 		SpriteRenderer rendererComp = tileObj.GetComponent<SpriteRenderer>();
 		// Colliders are enabled only on rows 3 through 13.
@@ -2041,7 +2041,7 @@ public class GameController : MonoBehaviour
 			rendererComp.sprite = weddingBackLayers[layer].sprites[indexX];
 		}
 		
-		level.setTile(xT,-yT,true,forceSingleTile:forceSingleTile,obj:tileObj);
+		level.setTile(xT,-yT,true,forceSingleTile:forceSingleTile,go:tileObj);
 		return tileObj;
 	}
 	

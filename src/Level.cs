@@ -53,7 +53,7 @@ public class Level : MonoBehaviour
 
 	public int creamWarningTimer; // timer sequence for cream blue color
 
-	private int save;
+	private int blinkCounter;
 
 	public List<GameObject> metalTiles = new List<GameObject>(); // metal tile animation
 
@@ -182,7 +182,7 @@ public class Level : MonoBehaviour
 		}
 	}
 
-	public void setTile(int xT, int yT, bool borderTile, bool forceSingleTile = false, bool slicerRail = true, GameObject obj = null, string name2 = "default")
+	public void setTile(int xT, int yT, bool borderTile, bool forceSingleTile = false, bool slicerRail = true, GameObject go = null, string flag = "default")
 	{
 		tileMap[xT, yT] = new TILE();
 		
@@ -196,9 +196,9 @@ public class Level : MonoBehaviour
 		
 		tileMap[xT, yT].slicerRail = slicerRail;
 		
-		tileMap[xT, yT].go = obj;
+		tileMap[xT, yT].go = go;
 		
-		tileMap[xT, yT].flag = name2;
+		tileMap[xT, yT].flag = flag;
 		
 		if(borderTile)
 		{
@@ -361,7 +361,7 @@ public class Level : MonoBehaviour
 	/// Reads bracketed pairs such as "[3,4]&gt;[5,6]": a comma ends x, a closing bracket ends y and
 	/// adds the point; '&gt;' and '[' are skipped.
 	/// </summary>
-	public void processPoints(string str, EntityOnPath s) 
+	public void processPoints(string str, EntityOnPath entity) 
 	{
 		string buff = string.Empty;
 		
@@ -377,7 +377,7 @@ public class Level : MonoBehaviour
 				// numbers.
 				y = int.Parse(buff);
 
-				s.addPathPoint(new Vector2(x, y));
+				entity.addPathPoint(new Vector2(x, y));
 
 				buff = string.Empty;
 			}
@@ -402,12 +402,12 @@ public class Level : MonoBehaviour
 		if (building)
 		{
 			// build logic... split into a few phases because it's slow to load, tried a few different ways to do this... time released and phased is best
-			int ld = 4;
+			int tilesPerStep = 4;
 			if (buildingPhase == 1)
 			{
 				// Returns true once every object is created; with at most four per fixed step the
 				// build spreads over many frames.
-				if (GameController.instance.createLayerXml(gameObject, tiles, WIDTH, 0, index, ref objStartIndex, ld))
+				if (GameController.instance.createLayerXml(gameObject, tiles, WIDTH, 0, index, ref objStartIndex, tilesPerStep))
 				{
 					// when done
 					buildingPhase = 2;
@@ -501,7 +501,7 @@ public class Level : MonoBehaviour
 			// until 190, fade back until 210, then reset.
 			creamWarningTimer++;
 
-			save++;
+			blinkCounter++;
 
 			for (int c = 0; c < edibleTiles.Count; c++)
 			{
@@ -511,18 +511,18 @@ public class Level : MonoBehaviour
 
 					edibleTiles[c].go.GetComponent<CreamTile>().colorLerp(CreamTile.colorStart, CreamTile.colorEnd, perc, 0.88f);
 					
-					save = 0;
+					blinkCounter = 0;
 				}
 				else if (creamWarningTimer < 150)
 				{
-					if (save >= blinkTime)
+					if (blinkCounter >= blinkTime)
 					{
 						edibleTiles[c].go.GetComponent<CreamTile>().colorLerp(CreamTile.colorStart, CreamTile.colorEnd, 0.2f, 0.88f);
 
-						// having a problem with save staying updated, so check for the change smaller than 20... ? Hehe, fiddly
-						if (save > blinkTime && c == edibleTiles.Count - 1)
+						// having a problem with blinkCounter staying updated, so check for the change smaller than 20... ? Hehe, fiddly
+						if (blinkCounter > blinkTime && c == edibleTiles.Count - 1)
 						{
-							save = 0;
+							blinkCounter = 0;
 							
 							blinkTime -= 2;
 							
