@@ -212,10 +212,10 @@ public class AnimatedParticle : MonoBehaviour {
 					if(transform.position.y > d.bodyParts[i].position.y){
 						dropLetPos = new Vector3 (xVal,d.bodyParts[i].position.y + 4.5f, 0);
 						if(spotIsClean(dropLetPos)){
-							int pipseIndex;
-							dropLet = Particles.getSharedInstance().addParticle(Particles.getSharedInstance().dropletParticles, variant,dropLetPos,level.gameObject.transform,out pipseIndex);
-							if(pipseIndex >=0 && level.droplets.Count > 0){										
-								Particles.getSharedInstance().dropletParticles[pipseIndex].GetComponent<AnimatedParticle>().fadeToDeath();
+							int index;
+							dropLet = Particles.getSharedInstance().addParticle(Particles.getSharedInstance().dropletParticles, variant,dropLetPos,level.gameObject.transform,out index);
+							if(index >=0 && level.droplets.Count > 0){										
+								Particles.getSharedInstance().dropletParticles[index].GetComponent<AnimatedParticle>().fadeToDeath();
 							}
 							if(dropLet==null){
 								return;

@@ -400,15 +400,15 @@ public class BossCake : MonoBehaviour
                 groom.die();
                 bride.die();
 
-                GameObject b = Particles.getSharedInstance().addParticle(
+                GameObject crumbleParticle = Particles.getSharedInstance().addParticle(
                     Particles.getSharedInstance().bossCrumbleParticles, 0,
                     new Vector3(groom.transform.position.x - 20 + Random.Range(-110f, 110f), 
                                 groom.transform.position.y + Random.Range(-60f, 150f), -5),
                     null
                     );
-                if (b != null)
+                if (crumbleParticle != null)
                 {
-                    b.GetComponent<AnimatedParticle>().reset();
+                    crumbleParticle.GetComponent<AnimatedParticle>().reset();
                 }
 
                 if (sliceCollapseTimer == 400)

@@ -122,7 +122,7 @@ public class CherryBomb : Tile
 		
 		if(triggerTimer > 0){
 			ignition.GetComponent<SpriteRenderer>().sprite = ignitionSprites[triggerTimer%6];
-			int tmpInd = ignitionFrame;
+			int previousIgnitionFrame = ignitionFrame;
 			
 			// With the default divider of 18 the fuse advances one frame every 18 ticks; fast mode
 			// uses 8, so the same wick burns more than twice as quickly.
@@ -138,7 +138,7 @@ public class CherryBomb : Tile
 			
 			// The spark moves one unit only when the fuse frame changes, tracing right, then up,
 			// then right along the wick up to frame 25.
-			if(ignitionFrame <= 25 && ignitionFrame != tmpInd){
+			if(ignitionFrame <= 25 && ignitionFrame != previousIgnitionFrame){
 				
 				if(ignitionFrame >= 1 && ignitionFrame <= 9){
 					ignition.transform.position += new Vector3(1,0,0);
@@ -313,8 +313,8 @@ public class CherryBomb : Tile
 			// Block centres are taken as offset by +10 in x and -10 in y from their transform;
 			// blocks within 48 units break. The loop runs backwards as destroyed blocks may leave
 			// the list.
-			Vector2 vector = new Vector2(transform.position.x - (l.breakableBlocks[i].transform.position.x + 10), transform.position.y - (l.breakableBlocks[i].transform.position.y -10));
-			if(vector.magnitude < 48){
+			Vector2 offsetFromBlock = new Vector2(transform.position.x - (l.breakableBlocks[i].transform.position.x + 10), transform.position.y - (l.breakableBlocks[i].transform.position.y -10));
+			if(offsetFromBlock.magnitude < 48){
 				l.breakableBlocks[i].destroyBlock();
 			}
 		}

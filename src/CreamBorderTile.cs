@@ -89,15 +89,15 @@ public class CreamBorderTile : MonoBehaviour
 		
 		
 		if(level.edibleTileMap[xT,yT] == null){
-			GameObject creatureTile = GameObject.Instantiate(GameController.instance.getPrefab("cream tile border")) as GameObject;
-			creatureTile.transform.parent = level.transform;
-			creatureTile.GetComponent<CreamBorderTile>().init(xT, yT);
-			creatureTile.GetComponent<CreamBorderTile>().creamTile = cr;
+			GameObject borderTile = GameObject.Instantiate(GameController.instance.getPrefab("cream tile border")) as GameObject;
+			borderTile.transform.parent = level.transform;
+			borderTile.GetComponent<CreamBorderTile>().init(xT, yT);
+			borderTile.GetComponent<CreamBorderTile>().creamTile = cr;
 			level.edibleTileMap[xT,yT] = new Level.EDIBLE_TILE();
 			level.edibleTileMap[xT,yT].xT = xT;
 			level.edibleTileMap[xT,yT].yT = yT;
 			level.edibleTileMap[xT,yT].borderType = type;
-			level.edibleTileMap[xT,yT].go = creatureTile;
+			level.edibleTileMap[xT,yT].go = borderTile;
 		}
 		
 		level.edibleTileMap[xT,yT].go.transform.localPosition = new Vector3(xT*10 + 5, -yT*10 - 5, 12);

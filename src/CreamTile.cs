@@ -59,7 +59,7 @@ public class CreamTile : Tile
     this.level.edibleTiles.Add(l.edibleTileMap[xT, yT]);
     this.edibleTile = l.edibleTileMap[xT, yT];
     this.transform.parent = this.level.transform;
-    this.transform.localPosition = new Vector3((float) (xT * 10), (float) -(yT * 10), 12f);
+    this.transform.localPosition = new Vector3(xT * 10, -(yT * 10), 12f);
     l.edibleTileMap[xT, yT].go = this.gameObject;
     if (!this.isPoisoned)
       return;
@@ -101,75 +101,74 @@ public class CreamTile : Tile
   {
     int xT = this.edibleTile.xT;
     int yT = this.edibleTile.yT;
-    int num1 = 0;
+    int neighbourMask = 0;
     if (this.level.edibleTileMap[xT - 1, yT - 1] != null && this.level.edibleTileMap[xT - 1, yT - 1].borderType == 0)
-      num1 |= 1;
+      neighbourMask |= TOP_LEFT;
     if (this.level.edibleTileMap[xT, yT - 1] != null && this.level.edibleTileMap[xT, yT - 1].borderType == 0)
-      num1 |= 2;
+      neighbourMask |= TOP;
     if (this.level.edibleTileMap[xT + 1, yT - 1] != null && this.level.edibleTileMap[xT + 1, yT - 1].borderType == 0)
-      num1 |= 4;
+      neighbourMask |= TOP_RIGHT;
     if (this.level.edibleTileMap[xT - 1, yT] != null && this.level.edibleTileMap[xT - 1, yT].borderType == 0)
-      num1 |= 8;
+      neighbourMask |= LEFT;
     if (this.level.edibleTileMap[xT + 1, yT] != null && this.level.edibleTileMap[xT + 1, yT].borderType == 0)
-      num1 |= 16;
+      neighbourMask |= RIGHT;
     if (this.level.edibleTileMap[xT - 1, yT + 1] != null && this.level.edibleTileMap[xT - 1, yT + 1].borderType == 0)
-      num1 |= 32;
+      neighbourMask |= BOTTOM_LEFT;
     if (this.level.edibleTileMap[xT, yT + 1] != null && this.level.edibleTileMap[xT, yT + 1].borderType == 0)
-      num1 |= 64;
+      neighbourMask |= BOTTOM;
     if (this.level.edibleTileMap[xT + 1, yT + 1] != null && this.level.edibleTileMap[xT + 1, yT + 1].borderType == 0)
-      num1 |= 128;
+      neighbourMask |= BOTTOM_RIGHT;
     // Example: cream above-left and below-left but none to the left gives mask 1|32 = 33, so the
     // first rule puts a type 1 piece on the left.
-    int num2 = num1;
     // Type 1 fills a side gap bridged by cream on both diagonals on that side.
-    if ((8 & num2) == 0 && (32 & num2) != 0 && (1 & num2) != 0)
+    if ((LEFT & neighbourMask) == 0 && (BOTTOM_LEFT & neighbourMask) != 0 && (TOP_LEFT & neighbourMask) != 0)
       CreamBorderTile.create(this, xT - 1, yT, 1, 0, this.level);
-    if ((16 & num2) == 0 && (128 & num2) != 0 && (4 & num2) != 0)
+    if ((RIGHT & neighbourMask) == 0 && (BOTTOM_RIGHT & neighbourMask) != 0 && (TOP_RIGHT & neighbourMask) != 0)
       CreamBorderTile.create(this, xT + 1, yT, 1, 180, this.level);
-    if ((2 & num2) == 0 && (1 & num2) != 0 && (4 & num2) != 0)
+    if ((TOP & neighbourMask) == 0 && (TOP_LEFT & neighbourMask) != 0 && (TOP_RIGHT & neighbourMask) != 0)
       CreamBorderTile.create(this, xT, yT - 1, 1, -90, this.level);
-    if ((64 & num2) == 0 && (32 & num2) != 0 && (128 & num2) != 0)
+    if ((BOTTOM & neighbourMask) == 0 && (BOTTOM_LEFT & neighbourMask) != 0 && (BOTTOM_RIGHT & neighbourMask) != 0)
       CreamBorderTile.create(this, xT, yT + 1, 1, 90, this.level);
     // For a lone side with no cream diagonal, firstCreate picks type 4 at level build and type 3
     // when edges regrow after eating.
-    if ((8 & num2) == 0)
+    if ((LEFT & neighbourMask) == 0)
     {
-      if ((32 & num2) != 0)
+      if ((BOTTOM_LEFT & neighbourMask) != 0)
         CreamBorderTile.create(this, xT - 1, yT, 2, -90, this.level);
-      else if ((1 & num2) != 0)
+      else if ((TOP_LEFT & neighbourMask) != 0)
         CreamBorderTile.create(this, xT - 1, yT, 2, 0, this.level);
       else if (firstCreate)
         CreamBorderTile.create(this, xT - 1, yT, 4, 0, this.level);
       else
         CreamBorderTile.create(this, xT - 1, yT, 3, 0, this.level);
     }
-    if ((16 & num2) == 0)
+    if ((RIGHT & neighbourMask) == 0)
     {
-      if ((128 & num2) != 0)
+      if ((BOTTOM_RIGHT & neighbourMask) != 0)
         CreamBorderTile.create(this, xT + 1, yT, 2, 180, this.level);
-      else if ((4 & num2) != 0)
+      else if ((TOP_RIGHT & neighbourMask) != 0)
         CreamBorderTile.create(this, xT + 1, yT, 2, 90, this.level);
       else if (firstCreate)
         CreamBorderTile.create(this, xT + 1, yT, 4, 180, this.level);
       else
         CreamBorderTile.create(this, xT + 1, yT, 3, 180, this.level);
     }
-    if ((2 & num2) == 0)
+    if ((TOP & neighbourMask) == 0)
     {
-      if ((4 & num2) != 0)
+      if ((TOP_RIGHT & neighbourMask) != 0)
         CreamBorderTile.create(this, xT, yT - 1, 2, -90, this.level);
-      else if ((1 & num2) != 0)
+      else if ((TOP_LEFT & neighbourMask) != 0)
         CreamBorderTile.create(this, xT, yT - 1, 2, 180, this.level);
       else if (firstCreate)
         CreamBorderTile.create(this, xT, yT - 1, 4, -90, this.level);
       else
         CreamBorderTile.create(this, xT, yT - 1, 3, -90, this.level);
     }
-    if ((64 & num2) != 0)
+    if ((BOTTOM & neighbourMask) != 0)
       return;
-    if ((128 & num2) != 0)
+    if ((BOTTOM_RIGHT & neighbourMask) != 0)
       CreamBorderTile.create(this, xT, yT + 1, 2, 0, this.level);
-    else if ((32 & num2) != 0)
+    else if ((BOTTOM_LEFT & neighbourMask) != 0)
       CreamBorderTile.create(this, xT, yT + 1, 2, 90, this.level);
     else if (firstCreate)
       CreamBorderTile.create(this, xT, yT + 1, 4, 90, this.level);
@@ -205,15 +204,15 @@ public class CreamTile : Tile
     if (!this.hasFaceAnimation)
       return;
     // Reports once if any face group has had all of its tiles eaten.
-    for (int index1 = 0; index1 < this.level.creamFaces.Count; ++index1)
+    for (int faceIndex = 0; faceIndex < this.level.creamFaces.Count; ++faceIndex)
     {
-      bool flag = true;
-      for (int index2 = 0; index2 < this.level.creamFaces[index1].creamTiles.Length; ++index2)
+      bool allEaten = true;
+      for (int tileIndex = 0; tileIndex < this.level.creamFaces[faceIndex].creamTiles.Length; ++tileIndex)
       {
-        if (this.level.creamFaces[index1].creamTiles[index2].eatTimer == 0)
-          flag = false;
+        if (this.level.creamFaces[faceIndex].creamTiles[tileIndex].eatTimer == 0)
+          allEaten = false;
       }
-      if (flag)
+      if (allEaten)
       {
         Achievements.report(Achievements.ACHIEVEMENTS.SS_DD_EAT_POISON_CREAM_FACE);
         break;
@@ -230,30 +229,30 @@ public class CreamTile : Tile
     if (this.level.edibleTileMap[xT, yT - 1] != null && this.level.edibleTileMap[xT, yT - 1].borderType > 0)
     {
       this.level.edibleTileMap[xT, yT - 1].go.SetActive(false);
-      this.level.edibleTileMap[xT, yT - 1] = (Level.EDIBLE_TILE) null;
+      this.level.edibleTileMap[xT, yT - 1] = null;
     }
     if (this.level.edibleTileMap[xT - 1, yT] != null && this.level.edibleTileMap[xT - 1, yT].borderType > 0)
     {
       this.level.edibleTileMap[xT - 1, yT].go.SetActive(false);
-      this.level.edibleTileMap[xT - 1, yT] = (Level.EDIBLE_TILE) null;
+      this.level.edibleTileMap[xT - 1, yT] = null;
     }
     if (this.level.edibleTileMap[xT + 1, yT] != null && this.level.edibleTileMap[xT + 1, yT].borderType > 0)
     {
       this.level.edibleTileMap[xT + 1, yT].go.SetActive(false);
-      this.level.edibleTileMap[xT + 1, yT] = (Level.EDIBLE_TILE) null;
+      this.level.edibleTileMap[xT + 1, yT] = null;
     }
     if (this.level.edibleTileMap[xT, yT + 1] != null && this.level.edibleTileMap[xT, yT + 1].borderType > 0)
     {
       this.level.edibleTileMap[xT, yT + 1].go.SetActive(false);
-      this.level.edibleTileMap[xT, yT + 1] = (Level.EDIBLE_TILE) null;
+      this.level.edibleTileMap[xT, yT + 1] = null;
     }
     // Random.Range with ints excludes the upper bound, so this gives 2 or 3.
-    int num = UnityEngine.Random.Range(2, 4);
-    for (int index = 0; index < num; ++index)
+    int globuleCount = UnityEngine.Random.Range(2, 4);
+    for (int index = 0; index < globuleCount; ++index)
     {
       int graphicToLoad = UnityEngine.Random.Range(0, 2);
-      GameObject g = Particles.getSharedInstance().addParticle(Particles.getSharedInstance().globuleParticles, graphicToLoad, this.transform.position + new Vector3(5f, -5f, -2f), ((Component) this.level).gameObject.transform);
-      if ((UnityEngine.Object) g != (UnityEngine.Object) null)
+      GameObject g = Particles.getSharedInstance().addParticle(Particles.getSharedInstance().globuleParticles, graphicToLoad, this.transform.position + new Vector3(5f, -5f, -2f), this.level.gameObject.transform);
+      if (g != null)
       {
         g.GetComponent<Rigidbody2D>().velocity = new Vector2(UnityEngine.Random.Range(-120f, 120f), UnityEngine.Random.Range(-120f, 220f));
         if (this.isPoisoned)
@@ -305,14 +304,14 @@ public class CreamTile : Tile
     // The cell has to be cleared before edges regrow, so neighbours see it as empty and build
     // edges facing it.
     this.level.edibleTiles.Remove(this.level.edibleTileMap[xT, yT]);
-    this.level.edibleTileMap[xT, yT] = (Level.EDIBLE_TILE) null;
+    this.level.edibleTileMap[xT, yT] = null;
     this.removeTile(xT, yT);
-    for (int index1 = -2; index1 <= 2; ++index1)
+    for (int dx = -2; dx <= 2; ++dx)
     {
-      for (int index2 = -2; index2 <= 2; ++index2)
+      for (int dy = -2; dy <= 2; ++dy)
       {
-        if (index1 != 0 || index2 != 0)
-          CreamTile.generateBordersAtTilePosition(xT + index1, yT + index2, this.level, false);
+        if (dx != 0 || dy != 0)
+          CreamTile.generateBordersAtTilePosition(xT + dx, yT + dy, this.level, false);
       }
     }
     this.gameObject.SetActive(false);

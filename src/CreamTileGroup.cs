@@ -24,14 +24,14 @@ public class CreamTileGroup : MonoBehaviour
     {
       // Each child is 10 units apart. Example: level tile x = 3 with a child at local x 10 gives
       // edible x = 7.
-      int xT1 = xT * 2 + (int) Mathf.Round(this.creamTiles[index].transform.localPosition.x / 10f);
-      int yT1 = -yT * 2 - (int) Mathf.Round(this.creamTiles[index].transform.localPosition.y / 10f);
-      this.creamTiles[index].init(xT1, yT1, l, poison, hasFaceAnim);
+      int childXET = xT * 2 + (int) Mathf.Round(this.creamTiles[index].transform.localPosition.x / 10f);
+      int childYET = -yT * 2 - (int) Mathf.Round(this.creamTiles[index].transform.localPosition.y / 10f);
+      this.creamTiles[index].init(childXET, childYET, l, poison, hasFaceAnim);
       if (index == 0)
       {
         // The first child's cell serves as the group's anchor.
-        this.xET = xT1;
-        this.yET = yT1;
+        this.xET = childXET;
+        this.yET = childYET;
       }
     }
   }

@@ -256,7 +256,7 @@ public class Particles : MonoBehaviour
 
 		int repeat = repeats[list[0]];
 
-		int deadCount = 0;
+		int liveCount = 0;
 		
 		int longestTime = -1;
 		
@@ -268,7 +268,7 @@ public class Particles : MonoBehaviour
 			// Counts live slots and tracks the one with the highest AnimatedParticle timer.
 			if (list[k].activeInHierarchy)
 			{
-				deadCount++;
+				liveCount++;
 				
 				int time = list[k].GetComponent<AnimatedParticle>().timer;
 				
@@ -293,7 +293,7 @@ public class Particles : MonoBehaviour
 
 				// With 10 slots, warning fires when 8 or more were live before this one; it holds
 				// the index of the longest-running particle so the caller can recycle it.
-				if (deadCount > repeat - 3)
+				if (liveCount > repeat - 3)
 				{
 					warning = longestIndex;
 				}

@@ -261,17 +261,17 @@ public class Slicer : MonoBehaviour {
         if (speed > 0) {
             SIDE direction = getDirection();
 
-            int n = 0;
+            int globuleCount = 0;
             // A globule is spawned at most every 9th step, and a random 1-in-3 veto thins these
             // out further.
             if (timer % 9 == 0) {
-                n = 1;
+                globuleCount = 1;
             }
             if (Random.Range(0, 3) == 0) {
-                n = 0;
+                globuleCount = 0;
             }
 
-            bool first = true;
+            bool spawnGlobules = true;
             Vector3 offset = Vector2.zero;
             if (direction == SIDE.TOP) {
                 offset = new Vector3(0, 22, -0.5f);
@@ -279,32 +279,32 @@ public class Slicer : MonoBehaviour {
                 // Particles only appear while the leading probe overlaps any collider and the
                 // current tile is a border tile.
                 if (col == null || level.getTile(xT, yT) == null || !level.getTile(xT, yT).borderTile) {
-                    first = false;
+                    spawnGlobules = false;
                 }
             } else if (direction == SIDE.BOTTOM) {
                 offset = new Vector3(0, -22, -0.5f);
                 Collider2D col = Physics2D.OverlapCircle(colBottom.position, 1);
                 if (col == null || level.getTile(xT, yT) == null || !level.getTile(xT, yT).borderTile) {
-                    first = false;
+                    spawnGlobules = false;
                 }
             } else if (direction == SIDE.RIGHT) {
                 offset = new Vector3(22, 0, -0.5f);
                 Collider2D col = Physics2D.OverlapCircle(colRight.position, 1);
                 if (col == null || level.getTile(xT, yT) == null || !level.getTile(xT, yT).borderTile) {
-                    first = false;
+                    spawnGlobules = false;
                 }
             } else if (direction == SIDE.LEFT) {
                 offset = new Vector3(-22, 0, -0.5f);
                 Collider2D col = Physics2D.OverlapCircle(colLeft.position, 1);
                 if (col == null || level.getTile(xT, yT) == null || !level.getTile(xT, yT).borderTile) {
-                    first = false;
+                    spawnGlobules = false;
                 }
             }
 
             // Particles are skipped for hazards whose parent level is not the one on screen.
-            if (first && transform.parent.GetComponent<Level>() == GameController.getCurrentLevel()) {
-                for (int i = 0; i < n; i++) {
-                    int ttt = Random.Range(1, 3);
+            if (spawnGlobules && transform.parent.GetComponent<Level>() == GameController.getCurrentLevel()) {
+                for (int i = 0; i < globuleCount; i++) {
+                    int globuleVariant = Random.Range(1, 3);
                     Vector2 v = Vector2.zero;
                     if (direction == SIDE.TOP) {
                         if (side == SIDE.RIGHT) {
@@ -331,7 +331,7 @@ public class Slicer : MonoBehaviour {
                             v = new Vector2(Random.Range(0f, -100f), Random.Range(-10f, -110f));
                         }
                     }
-                    GameObject par = Particles.getSharedInstance().addParticle(Particles.getSharedInstance().globuleParticles, ttt,
+                    GameObject par = Particles.getSharedInstance().addParticle(Particles.getSharedInstance().globuleParticles, globuleVariant,
                         new Vector3(
                             transform.position.x +
                                 offset.x,
@@ -363,7 +363,7 @@ public class Slicer : MonoBehaviour {
             }
         }
 
-        bool flag = false;
+        bool edgeFinished = false;
         if (clockwise) {
             // The tile's controller is checked once as pos crosses the middle of the edge (10).
             // oldBit remembers the previous half, so the check does not fire again on later steps.
@@ -375,7 +375,7 @@ public class Slicer : MonoBehaviour {
                 checkController(xT, yT, level.getTile(xT, yT).go.transform.GetChild(0).GetComponent<SlicerController>());
             }
             if (pos > 20) {
-                flag = true;
+                edgeFinished = true;
             }
         } else {
             bool oldBit = pos <= 10;
@@ -386,10 +386,10 @@ public class Slicer : MonoBehaviour {
                 checkController(xT, yT, level.getTile(xT, yT).go.transform.GetChild(0).GetComponent<SlicerController>());
             }
             if (pos < 0) {
-                flag = true;
+                edgeFinished = true;
             }
         }
-        if (flag) {
+        if (edgeFinished) {
             // Off the rail, tiles that are not rail may also be followed, so a hazard in flight
             // can still trace an outline.
             moveToNewEdge(!isOnRail);
@@ -420,8 +420,8 @@ public class Slicer : MonoBehaviour {
         // Shakes in a small circle of radius 0.5 while the hazard stands still at the start of
         // anger.
         if (angryTimer > 0 && angryTimer < 60) {
-            float f = angryTimer * 1.5f;
-            transform.position += new Vector3(Mathf.Cos(f) * 0.5f, Mathf.Sin(f) * 0.5f);
+            float shakeAngle = angryTimer * 1.5f;
+            transform.position += new Vector3(Mathf.Cos(shakeAngle) * 0.5f, Mathf.Sin(shakeAngle) * 0.5f);
         }
 
         collisionWithDog();
@@ -671,19 +671,19 @@ public class Slicer : MonoBehaviour {
             if (angryTimer > 0) {
                 // The anger build-up shows eye frames 0..5 at 3 steps each, covering about the
                 // first 18 steps of anger. After that the eyes glance left, centre or right.
-                int n = (angryTimer - 1) / 3;
-                if (n <= 5) {
-                    eyesSR.sprite = eyesGetAngrySprites[n];
+                int angryFrame = (angryTimer - 1) / 3;
+                if (angryFrame <= 5) {
+                    eyesSR.sprite = eyesGetAngrySprites[angryFrame];
                 } else {
                     float dir = eyesContainer.transform.eulerAngles.z * Mathf.PI / 180;
-                    Vector2 v1;
-                    v1 = new Vector2(-Mathf.Sin(dir), (Mathf.Cos(dir)));
-                    Vector2 v2 = new Vector2(GameController.instance.dog.transform.position.x - transform.position.x, GameController.instance.dog.transform.position.y - transform.position.y);
+                    Vector2 eyesUp;
+                    eyesUp = new Vector2(-Mathf.Sin(dir), (Mathf.Cos(dir)));
+                    Vector2 toDog = new Vector2(GameController.instance.dog.transform.position.x - transform.position.x, GameController.instance.dog.transform.position.y - transform.position.y);
 
                     // The sign of the 2D cross product between the eyes' up vector and the
                     // direction to the creature tells which side the creature is on. Values within
                     // ±20 count as straight ahead.
-                    float cross = v1.x * v2.y - v2.x * v1.y;
+                    float cross = eyesUp.x * toDog.y - toDog.x * eyesUp.y;
                     if (Mathf.Abs(cross) < 20) {
                         eyesSR.sprite = eyesLeftToRightSprites[1];
                     } else if (cross > 0) {
@@ -700,8 +700,8 @@ public class Slicer : MonoBehaviour {
             noBlinkTimer++;
 
             if (blinkTimer == 0 && (angryTimer == 0 || angryTimer > 20) && noBlinkTimer > 25) {
-                int n = Random.Range(0, 40);
-                if (n == 0) {
+                int blinkRoll = Random.Range(0, 40);
+                if (blinkRoll == 0) {
                     blinkTimer = 1;
                 }
             }

@@ -55,8 +55,8 @@ public class SoundManager : MonoBehaviour {
             if (go != null) {
                 instance = go.GetComponent<SoundManager>();
             }else {	
-                GameObject prefab = (GameObject)Instantiate(Resources.Load("sound manager"),Vector3.zero,Quaternion.identity);
-                instance = prefab.GetComponent<SoundManager>();
+                GameObject soundManager = (GameObject)Instantiate(Resources.Load("sound manager"),Vector3.zero,Quaternion.identity);
+                instance = soundManager.GetComponent<SoundManager>();
             }
         }
 #else
