@@ -53,12 +53,12 @@ public class BodyPart {
     for(int layer = 0; layer < layers.Length ; layer++){
       layers[layer] = new Layer();
       if(layer == 0){
-        layers[layer].mid = ((GameObject) GameObject.Instantiate(GameController.instance.dogBodyOultineMid));
-        layers[layer].end = ((GameObject) GameObject.Instantiate(GameController.instance.dogBodyOultineEnd));
+        layers[layer].mid = GameObject.Instantiate(GameController.instance.dogBodyOultineMid);
+        layers[layer].end = GameObject.Instantiate(GameController.instance.dogBodyOultineEnd);
       }
       if(layer == 1){
-       layers[layer].mid = ((GameObject) GameObject.Instantiate(GameController.instance.dogBodyTopMid));
-        layers[layer].end = ((GameObject) GameObject.Instantiate(GameController.instance.dogBodyTopEnd));
+       layers[layer].mid = GameObject.Instantiate(GameController.instance.dogBodyTopMid);
+        layers[layer].end = GameObject.Instantiate(GameController.instance.dogBodyTopEnd);
         collider = layers[layer].mid.GetComponent<BoxCollider2D>();
         
       }
@@ -76,19 +76,19 @@ public class BodyPart {
     for(int layer = 0; layer < layers.Length; layer++){
       layers[layer].mid.transform.position = position;
 
-      Vector3 ls = layers[layer].mid.transform.localScale;
+      Vector3 midScale = layers[layer].mid.transform.localScale;
 
       float offset = 1 ;
 
       // A negative y scale flips the mid sprite back toward the start while legs retract.
       if(dog.state == DogController.STATE.LEGS_RETRACTING){
-        ls.y = -length;
+        midScale.y = -length;
         offset = 0;
       }
       else {
-        ls.y = length;
+        midScale.y = length;
       }
-      layers[layer].mid.transform.localScale = ls;
+      layers[layer].mid.transform.localScale = midScale;
       // The end cap always uses a zero offset, so the local offset here has no effect on it.
       layers[layer].end.transform.position = getEndPosition(0);
     }
@@ -108,9 +108,9 @@ public class BodyPart {
       // Moves length along the facing angle: 0 degrees points up, so the x term is negated (90
       // degrees gives x = -r, y = 0). While legs retract the distance becomes offset alone,
       // because offsetPosition cancels length.
-      return position + new Vector3( -(float)Mathf.Sin(angle* Mathf.PI/180) * (toDog+offsetPosition),
+      return position + new Vector3( -Mathf.Sin(angle* Mathf.PI/180) * (toDog+offsetPosition),
                   // r *sin Angle
-                  (float)Mathf.Cos(angle* Mathf.PI/180) * (toDog+offsetPosition),
+                  Mathf.Cos(angle* Mathf.PI/180) * (toDog+offsetPosition),
                   // r *cos Angle
                   0);
   }
@@ -129,31 +129,31 @@ public class BodyPart {
     float toDog = length + offset;
 
       return position + new Vector3(
-                  -(float)Mathf.Sin(angle* Mathf.PI/180) * (toDog+offsetPosition),
+                  -Mathf.Sin(angle* Mathf.PI/180) * (toDog+offsetPosition),
                   // r *sin Angle
-                  (float)Mathf.Cos(angle* Mathf.PI/180) * (toDog+offsetPosition),
+                  Mathf.Cos(angle* Mathf.PI/180) * (toDog+offsetPosition),
                   // r *cos Angle
                   0);
   }
   public void switchRetractLegs(bool retract){
     for(int layer = 0; layer < layers.Length; layer++){
       //change position for legs
-      int direction2 = 1;
-      if(!retract) direction2 = -1;
+      int moveSign = 1;
+      if(!retract) moveSign = -1;
 
       // Retracting moves mid by +length along the facing direction and extending moves it back by
       // -length, so the calls must alternate to return to the same place.
       if(direction == DogController.DIRECTION.UP){
-        layers[layer].mid.transform.position += new Vector3(0,length*direction2,0);
+        layers[layer].mid.transform.position += new Vector3(0,length*moveSign,0);
       }
       else if(direction == DogController.DIRECTION.DOWN){
-        layers[layer].mid.transform.position += new Vector3(0,-length*direction2,0);
+        layers[layer].mid.transform.position += new Vector3(0,-length*moveSign,0);
       }
       else if(direction == DogController.DIRECTION.RIGHT){
-        layers[layer].mid.transform.position += new Vector3(length*direction2,0,0);
+        layers[layer].mid.transform.position += new Vector3(length*moveSign,0,0);
       }
       else if(direction == DogController.DIRECTION.LEFT){
-        layers[layer].mid.transform.position += new Vector3(-length*direction2,0,0);
+        layers[layer].mid.transform.position += new Vector3(-length*moveSign,0,0);
       }
     }
     // position follows layer 0, so both layers must have moved by the same amount.
@@ -200,7 +200,7 @@ public class BodyPart {
   /// is the segment's point nearest the centre.
   /// </summary>
   public bool collisionWithCircle(Vector2 center, float radius, ref Vector2 hitPoint){
-    Vector2 closest = closestDistanceWithPoint(center);
+    Vector2 closest = closestPointTo(center);
     if((closest - center).magnitude >= radius + 6)
       return false;
     hitPoint = closest;
@@ -218,7 +218,7 @@ public class BodyPart {
                           Mathf.Abs(end.x - start.x) + 12, Mathf.Abs(end.y - start.y) + 12);
     if(!rectOverlap(strip, r))
       return false;
-    hitPoint = closestDistanceWithPoint(new Vector2(r.x + r.width / 2, r.y - r.height / 2));
+    hitPoint = closestPointTo(new Vector2(r.x + r.width / 2, r.y - r.height / 2));
     return true;
   }
   private bool valueInRange(float value, float min, float max){ 
@@ -239,7 +239,7 @@ public class BodyPart {
   /// Clamps the point onto the segment's line between start and start + length; a point exactly on
   /// an end value gives that end. An unknown direction gives Vector2.zero.
   /// </summary>
-  public Vector2 closestDistanceWithPoint(Vector2 point){
+  public Vector2 closestPointTo(Vector2 point){
     Vector2 dogStart = getStartPosition();
 
     if(direction == DogController.DIRECTION.UP){

@@ -54,7 +54,7 @@ public class ChallengeController : MonoBehaviour {
 		outPipe.smallCountdown.transform.rotation = r;
 
 
-		GameObject starfieldGO = (GameObject)UnityEngine.Object.Instantiate(GameController.instance.starfield_pref);
+		GameObject starfieldGO = UnityEngine.Object.Instantiate(GameController.instance.starfield_pref);
 		starfieldGO.transform.parent = this.gameObject.transform;
 		this.starfield = starfieldGO.GetComponent<StarField>();
 		this.starfield.challenge = this;
@@ -130,11 +130,11 @@ public class ChallengeController : MonoBehaviour {
 				GameController.instance.ui.timeOut.SetActive(true);
 			}
 			// The time-out banner starts at 1.2 scale and shrinks to 1 over ten ticks.
-			float k = 1.2f-this.failedTimer/50.0f;
-			if (k<1) {
-				k = 1;
+			float bannerScale = 1.2f-this.failedTimer/50.0f;
+			if (bannerScale<1) {
+				bannerScale = 1;
 			}
-			GameController.instance.ui.timeOut.transform.localScale = new Vector3(k,k,1);
+			GameController.instance.ui.timeOut.transform.localScale = new Vector3(bannerScale,bannerScale,1);
 			return;
 		}
 
@@ -165,18 +165,18 @@ public class ChallengeController : MonoBehaviour {
 		}
 		
 		
-		float newTotalTime = Time.deltaTime;
+		float deltaTime = Time.deltaTime;
 		// A whole-second boundary is crossed when the truncated value drops; this starts the pulse
 		// of the timer digit.
-		int elapsedSeconds = (int)this.timeLeft;
-		this.timeLeft -= newTotalTime;
-		int elapsedSeconds2 = (int)this.timeLeft;
-		if (elapsedSeconds2<elapsedSeconds) {
+		int secondsBefore = (int)this.timeLeft;
+		this.timeLeft -= deltaTime;
+		int secondsLeft = (int)this.timeLeft;
+		if (secondsLeft<secondsBefore) {
 			this.changedSecondTimer=1;
 		}
 		
 		if (this.getReadyTimer==0) {
-			GameController.instance.ui.challengeTimer.setStringValue(elapsedSeconds2.ToString());
+			GameController.instance.ui.challengeTimer.setStringValue(secondsLeft.ToString());
 			if (this.changedSecondTimer>0) {
 				this.changedSecondTimer++;
 				// Each new second pops the digit to 1.12 scale and darkens its tint from 1 to
@@ -200,7 +200,7 @@ public class ChallengeController : MonoBehaviour {
 		
 		// Failure fires when the truncated time reaches 0, that is, with up to one real second
 		// still left on the float.
-		if (elapsedSeconds2==0) {
+		if (secondsLeft==0) {
 			this.challengeFailed();
 		}
 		
@@ -209,7 +209,7 @@ public class ChallengeController : MonoBehaviour {
 		if (this.spaceshipTimer>0) {
 			this.spaceshipTimer--;
 			if (this.spaceshipTimer==0) {
-				GameObject newSpaceship = (GameObject)UnityEngine.Object.Instantiate(GameController.instance.getPrefab("spaceship"));
+				GameObject newSpaceship = UnityEngine.Object.Instantiate(GameController.instance.getPrefab("spaceship"));
 				newSpaceship.transform.position = new Vector3(this.gameObject.transform.position.x-100, this.gameObject.transform.position.y-UnityEngine.Random.Range(80, 240), 30);
 				this.spaceship = newSpaceship.GetComponent<Spaceship>();
 			}

@@ -63,11 +63,11 @@ public class CharacterOnCake : MonoBehaviour {
 				this.hearts[i].go.transform.position+= new Vector3(this.hearts[i].velocity.x,this.hearts[i].velocity.y,0);
 				
 				// Flight sprites advance every 3 ticks and hold on frame 6 from tick 18 onward.
-				int pom = (int)this.hearts[i].timer/3;
-				if (pom>=7) {
-					pom = 6;
+				int flightFrame = this.hearts[i].timer/3;
+				if (flightFrame>=7) {
+					flightFrame = 6;
 				}
-				this.hearts[i].go.GetComponent<SpriteRenderer>().sprite = this.heartSprites[pom];
+				this.hearts[i].go.GetComponent<SpriteRenderer>().sprite = this.heartSprites[flightFrame];
 				this.hearts[i].timer++;
 
 				// Every fourth tick a smoke puff is dropped about three steps behind the heart,
@@ -78,15 +78,15 @@ public class CharacterOnCake : MonoBehaviour {
 					normal*=UnityEngine.Random.Range(-6.0f,6.0f);
 					Vector3 pos = hearts[i].go.transform.position;
 					pos-=new Vector3(hearts[i].velocity.x*3+normal.x,hearts[i].velocity.y*3+normal.y, -1);
-					GameObject sp = null;
+					GameObject smoke = null;
 					if (type==TYPE.GROOM) { 
-						sp = Particles.getSharedInstance().addParticle(Particles.getSharedInstance().blueHeartSmokeParticles,0,pos,null);
+						smoke = Particles.getSharedInstance().addParticle(Particles.getSharedInstance().blueHeartSmokeParticles,0,pos,null);
 					}
 					if (type==TYPE.BRIDE) { 
-						sp = Particles.getSharedInstance().addParticle(Particles.getSharedInstance().pinkHeartSmokeParticles,0,pos,null);
+						smoke = Particles.getSharedInstance().addParticle(Particles.getSharedInstance().pinkHeartSmokeParticles,0,pos,null);
 					}
-					if (sp!=null) {
-						sp.GetComponent<AnimatedParticle>().reset();
+					if (smoke!=null) {
+						smoke.GetComponent<AnimatedParticle>().reset();
 					}
 				}
 
@@ -155,7 +155,7 @@ public class CharacterOnCake : MonoBehaviour {
 			}
 		}
 		else if (this.hurtTimer>0) {
-			this.hurtFrame = (int)((this.hurtTimer/2)%2);
+			this.hurtFrame = (this.hurtTimer/2)%2;
 			sr.sprite = this.hurtSprites[this.hurtFrame];
 			this.hurtTimer++;
 		}

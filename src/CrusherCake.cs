@@ -44,27 +44,27 @@ public class CrusherCake : MonoBehaviour
     this.xT = _xT;
     this.yT = _yT;
     this.level.setTile(this.xT, this.yT, false, false, false, this.gameObject, "default");
-    this.transform.position = this.transform.position + new Vector3((float) this.widthT * 20f / 2f, 0.0f, 0.0f);
+    this.transform.position = this.transform.position + new Vector3(this.widthT * Tile.TILE_RESOLUTION / 2f, 0.0f, 0.0f);
   }
 
   public void setTiming(float t)
   {
     // t is in seconds of 100 steps each. Since openTimer runs up to 140, a larger t shortens or
     // skips the first open wait.
-    this.openTimer = (int) ((double) t * 100.0);
+    this.openTimer = (int) (t * 100.0);
   }
 
   private void setScale(int scaleIndex, bool pivotTop)
   {
-    Vector3 vector3 = new Vector3(this.scales[scaleIndex].x / 100f, this.scales[scaleIndex].y / 100f, 1f);
-    this.insideSprite.transform.localScale = vector3;
-    float num = (float) this.heightT * 20f;
-    float y = num * vector3.y;
+    Vector3 scale = new Vector3(this.scales[scaleIndex].x / 100f, this.scales[scaleIndex].y / 100f, 1f);
+    this.insideSprite.transform.localScale = scale;
+    float height = this.heightT * Tile.TILE_RESOLUTION;
+    float scaledHeight = height * scale.y;
     if (this.type == CrusherCake.TYPE.TOP && !pivotTop)
-      this.insideSprite.transform.localPosition = new Vector3(0.0f, y - num, 0.0f);
+      this.insideSprite.transform.localPosition = new Vector3(0.0f, scaledHeight - height, 0.0f);
     if (this.type != CrusherCake.TYPE.BOTTOM && this.type != CrusherCake.TYPE.SINGLE || pivotTop)
       return;
-    this.insideSprite.transform.localPosition = new Vector3(0.0f, y - num, 0.0f);
+    this.insideSprite.transform.localPosition = new Vector3(0.0f, scaledHeight - height, 0.0f);
   }
 
   private void FixedUpdate()
@@ -96,14 +96,14 @@ public class CrusherCake : MonoBehaviour
       ++this.closingTimer;
       // A positive distance moves this piece up toward its partner; otherwise it moves down onto
       // the floor below.
-      if ((double) this.distCollideY > 0.0)
+      if (this.distCollideY > 0.0)
       {
         this.transform.Translate(new Vector3(0.0f, this.speed, 0.0f));
-        if ((double) this.transform.position.y + (double) this.yT * 20.0 > (double) this.distCollideY)
+        if (this.transform.position.y + this.yT * 20.0 > this.distCollideY)
         {
           // Snaps to the meeting point, and the sound plays only for crushers in the current
           // level.
-          this.transform.position = new Vector3(this.transform.position.x, (float) (-this.yT * 20) + this.distCollideY + 1f, this.transform.position.z);
+          this.transform.position = new Vector3(this.transform.position.x, (-this.yT * 20) + this.distCollideY + 1f, this.transform.position.z);
           this.closingTimer = 0;
           this.closedTimer = 1;
           this.speed = 2f;
@@ -114,16 +114,16 @@ public class CrusherCake : MonoBehaviour
       else
       {
         this.transform.Translate(new Vector3(0.0f, -this.speed, 0.0f));
-        if ((double) this.transform.position.y + (double) this.yT * 20.0 < (double) this.distCollideY)
+        if (this.transform.position.y + this.yT * 20.0 < this.distCollideY)
         {
-          this.transform.position = new Vector3(this.transform.position.x, (float) (-this.yT * 20) + this.distCollideY, this.transform.position.z);
+          this.transform.position = new Vector3(this.transform.position.x, (-this.yT * 20) + this.distCollideY, this.transform.position.z);
           this.closingTimer = 0;
           this.closedTimer = 1;
           this.speed = 2f;
         }
       }
       this.speed += 0.25f;
-      if ((double) this.speed > 7.0)
+      if (this.speed > 7.0)
         this.speed = 7f;
     }
     if (this.closedTimer > 0)
@@ -141,10 +141,10 @@ public class CrusherCake : MonoBehaviour
         {
           for (int graphicToLoad = 0; graphicToLoad < 3; ++graphicToLoad)
           {
-            Vector3 position = new Vector3((float) this.xT * 20f + (float) this.widthT * 20f / 2f + (float) (graphicToLoad - 1) * 20f + this.level.gameObject.transform.position.x, (float) -this.yT * 20f + this.distCollideY, 9f);
-            GameObject gameObject = Particles.getSharedInstance().addParticle(Particles.getSharedInstance().crusherSplatParticles, graphicToLoad, position, this.level.gameObject.transform);
-            if ((UnityEngine.Object) gameObject != (UnityEngine.Object) null)
-              gameObject.GetComponent<AnimatedParticle>().reset();
+            Vector3 position = new Vector3(this.xT * Tile.TILE_RESOLUTION + this.widthT * Tile.TILE_RESOLUTION / 2f + (graphicToLoad - 1) * Tile.TILE_RESOLUTION + this.level.gameObject.transform.position.x, -this.yT * Tile.TILE_RESOLUTION + this.distCollideY, 9f);
+            GameObject splat = Particles.getSharedInstance().addParticle(Particles.getSharedInstance().crusherSplatParticles, graphicToLoad, position, this.level.gameObject.transform);
+            if (splat != null)
+              splat.GetComponent<AnimatedParticle>().reset();
           }
         }
       }
@@ -158,22 +158,22 @@ public class CrusherCake : MonoBehaviour
       {
         for (int index = 0; index < 4; ++index)
         {
-          GameObject g = Particles.getSharedInstance().addParticle(Particles.getSharedInstance().globuleParticles, UnityEngine.Random.Range(0, 3), new Vector3(this.transform.position.x + UnityEngine.Random.Range(-20f, 20f), (float) -this.yT * 20f + this.distCollideY, 0.0f), this.level.gameObject.transform);
-          if ((UnityEngine.Object) g != (UnityEngine.Object) null)
+          GameObject globule = Particles.getSharedInstance().addParticle(Particles.getSharedInstance().globuleParticles, UnityEngine.Random.Range(0, 3), new Vector3(this.transform.position.x + UnityEngine.Random.Range(-20f, 20f), -this.yT * Tile.TILE_RESOLUTION + this.distCollideY, 0.0f), this.level.gameObject.transform);
+          if (globule != null)
           {
-            g.GetComponent<Rigidbody2D>().velocity = new Vector2(UnityEngine.Random.Range(-80f, 80f), UnityEngine.Random.Range(0.0f, 150f));
-            g.GetComponent<AnimatedParticle>().reset(new Color(0.47f, 0.09f, 0.07f, 1f), 0.895f);
+            globule.GetComponent<Rigidbody2D>().velocity = new Vector2(UnityEngine.Random.Range(-80f, 80f), UnityEngine.Random.Range(0.0f, 150f));
+            globule.GetComponent<AnimatedParticle>().reset(new Color(0.47f, 0.09f, 0.07f, 1f), 0.895f);
           }
         }
         SoundManager.getInstance().playSound("crusher splat", 0.75f);
       }
       ++this.openingTimer;
-      if ((double) this.distCollideY > 0.0)
+      if (this.distCollideY > 0.0)
       {
         this.transform.Translate(new Vector3(0.0f, -this.speed, 0.0f));
-        if ((double) this.transform.position.y <= (double) (-this.yT * 20))
+        if (this.transform.position.y <= -this.yT * 20)
         {
-          this.transform.position = new Vector3(this.transform.position.x, (float) (-this.yT * 20), this.transform.position.z);
+          this.transform.position = new Vector3(this.transform.position.x, -this.yT * 20, this.transform.position.z);
           this.openingTimer = 0;
           this.openTimer = 1;
         }
@@ -181,15 +181,15 @@ public class CrusherCake : MonoBehaviour
       else
       {
         this.transform.Translate(new Vector3(0.0f, this.speed, 0.0f));
-        if ((double) this.transform.position.y > (double) (-this.yT * 20))
+        if (this.transform.position.y > -this.yT * 20)
         {
-          this.transform.position = new Vector3(this.transform.position.x, (float) (-this.yT * 20), this.transform.position.z);
+          this.transform.position = new Vector3(this.transform.position.x, -this.yT * 20, this.transform.position.z);
           this.openingTimer = 0;
           this.openTimer = 1;
         }
       }
       this.speed += 0.12f;
-      if ((double) this.speed > 4.0)
+      if (this.speed > 4.0)
         this.speed = 4f;
     }
     this.collisionWithDog();
@@ -211,49 +211,46 @@ public class CrusherCake : MonoBehaviour
   {
     if (this.type == CrusherCake.TYPE.BOTTOM)
     {
-      int index1 = this.xT;
-      int index2 = this.yT;
-      int num = 0;
+      int partnerY = this.yT;
+      int tries = 0;
       do
       {
-        ++num;
-        --index2;
+        ++tries;
+        --partnerY;
       }
-      while (num < 100 && (this.level.getTile(index1, index2) == null || this.level.getTile(index1, index2).go == (UnityEngine.Object) null || this.level.getTile(index1, index2).go.GetComponent<CrusherCake>() == (UnityEngine.Object) null));
+      while (tries < 100 && (this.level.getTile(this.xT, partnerY) == null || this.level.getTile(this.xT, partnerY).go == null || this.level.getTile(this.xT, partnerY).go.GetComponent<CrusherCake>() == null));
       // Each half closes half the gap. Example: yT 10, partner found at 4, height 2 gives
       // (10-4-2)*20/2 = 40.
-      this.distCollideY = (float) (this.yT - index2 - this.heightT) * 20f / 2f;
+      this.distCollideY = (this.yT - partnerY - this.heightT) * Tile.TILE_RESOLUTION / 2f;
       // The loop ends after 100 tries even if nothing is found, and then the tile here may be
       // null.
-      this.topPart = this.level.getTile(this.xT, index2).go.GetComponent<CrusherCake>();
+      this.topPart = this.level.getTile(this.xT, partnerY).go.GetComponent<CrusherCake>();
     }
     else if (this.type == CrusherCake.TYPE.TOP)
     {
-      int index1 = this.xT;
-      int index2 = this.yT + this.heightT - 1;
-      int num = 0;
+      int partnerY = this.yT + this.heightT - 1;
+      int tries = 0;
       do
       {
-        ++num;
-        ++index2;
+        ++tries;
+        ++partnerY;
       }
-      while (num < 100 && (this.level.getTile(index1, index2) == null || this.level.getTile(index1, index2).go == (UnityEngine.Object) null || this.level.getTile(index1, index2).go.GetComponent<CrusherCake>() == (UnityEngine.Object) null));
-      this.distCollideY = (float) (this.yT - index2 + this.heightT) * 20f / 2f;
+      while (tries < 100 && (this.level.getTile(this.xT, partnerY) == null || this.level.getTile(this.xT, partnerY).go == null || this.level.getTile(this.xT, partnerY).go.GetComponent<CrusherCake>() == null));
+      this.distCollideY = (this.yT - partnerY + this.heightT) * Tile.TILE_RESOLUTION / 2f;
     }
     else
     {
       if (this.type != CrusherCake.TYPE.SINGLE)
         return;
-      int index1 = this.xT;
-      int index2 = this.yT;
-      int num = 0;
+      int ceilingY = this.yT;
+      int tries = 0;
       do
       {
-        ++num;
-        --index2;
+        ++tries;
+        --ceilingY;
       }
-      while (num < 100 && this.level.getTile(index1, index2) == null);
-      this.distCollideY = (float) (this.yT - index2 - 1) * 20f;
+      while (tries < 100 && this.level.getTile(this.xT, ceilingY) == null);
+      this.distCollideY = (this.yT - ceilingY - 1) * Tile.TILE_RESOLUTION;
     }
   }
 
@@ -261,12 +258,12 @@ public class CrusherCake : MonoBehaviour
   {
     Vector2 collisionPosition = Vector2.zero;
     DogController dog = GameController.instance.dog;
-    if ((UnityEngine.Object) dog == (UnityEngine.Object) null)
+    if (dog == null)
       return;
     for (int index = 0; index < dog.bodyParts.Count; ++index)
     {
       // The rectangle is centred on x because init shifted the crusher by half its width.
-      Rect rect = new Rect(this.transform.position.x - (float) this.widthT * 20f / 2f, this.transform.position.y, (float) this.widthT * 20f, (float) this.heightT * 20f);
+      Rect rect = new Rect(this.transform.position.x - this.widthT * Tile.TILE_RESOLUTION / 2f, this.transform.position.y, this.widthT * Tile.TILE_RESOLUTION, this.heightT * Tile.TILE_RESOLUTION);
       if (dog.bodyParts[index].collisionWithRectangle(rect, ref collisionPosition))
         dog.die(collisionPosition, false);
     }

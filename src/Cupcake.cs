@@ -8,13 +8,13 @@ public class Cupcake : EntityOnPath {
     private int createTimer;
     private int readyToThrowTimer;
     private int waitingToCreateTimer = 1;
-    private int PAUSE_TIME = 60;
+    private int pauseTime = 60;
     private bool fast;
     private bool deactivated;
 
     public override void setSpeed(float sp) {
         this.speed = sp;
-        this.PAUSE_TIME = (int)(this.speed*100);
+        this.pauseTime = (int)(this.speed*100);
     }
 
     public override void setOffset() {
@@ -36,16 +36,16 @@ public class Cupcake : EntityOnPath {
         if(throwTimer > 0){
             // Each sprite frame is held for two fixed ticks, so frame index is (throwTimer-1)/2;
             // frames 0 to 21 are the throw animation.
-            this.GetComponent<SpriteRenderer>().sprite = sprites[((int)(throwTimer - 1))/2];
+            this.GetComponent<SpriteRenderer>().sprite = sprites[(throwTimer - 1)/2];
             // The bomb spawns once the throw reaches frame 6; the null check keeps it to one bomb
             // per throw.
-            if(((int)(throwTimer -1))/2 == 6 && cherryBomb == null){
+            if((throwTimer -1)/2 == 6 && cherryBomb == null){
                 this.generateBomb();
             }
             throwTimer += 1;
             // Frame 22 begins the create strip, so the throw stops after frame 21, at throwTimer
             // 45.
-            if(((int)(throwTimer -1))/2 == 22){
+            if((throwTimer -1)/2 == 22){
                 this.throwTimer = 0;
             }
         }
@@ -62,14 +62,14 @@ public class Cupcake : EntityOnPath {
 
         if(createTimer > 0){
             // Create frames sit at indices 22 to 32 of sprites, again two ticks per frame.
-            this.GetComponent<SpriteRenderer>().sprite = sprites[((int)(createTimer - 1))/2+22];
+            this.GetComponent<SpriteRenderer>().sprite = sprites[(createTimer - 1)/2+22];
             this.createTimer += 1;
             // True only for createTimer 1 and 2 before the increment, so the spawn sound can play
             // on two ticks.
-            if( ((int)(createTimer - 1))/2+22 == 22){
+            if( (createTimer - 1)/2+22 == 22){
                 SoundManager.getInstance().playSound("cupcake spawn", .55f, false);
             }
-            if( ((int)(createTimer - 1))/2+22 == 33){
+            if( (createTimer - 1)/2+22 == 33){
                 this.createTimer = 0;
                 this.readyToThrowTimer = 1;
             }
@@ -79,10 +79,10 @@ public class Cupcake : EntityOnPath {
             this.readyToThrowTimer += 1;
             // The first pause follows speed (speed 0.75 gives 75 ticks); after that it is fixed at
             // 60.
-            if(readyToThrowTimer >= PAUSE_TIME){
+            if(readyToThrowTimer >= pauseTime){
                 this.readyToThrowTimer = 0;
                 this.throwTimer = 1;
-                PAUSE_TIME = 60;
+                pauseTime = 60;
             }
         }
     }
@@ -92,10 +92,10 @@ public class Cupcake : EntityOnPath {
     }
 
     private void generateBomb(){
-        GameObject bomb = (GameObject)GameObject.Instantiate(GameController.instance.getPrefab("cherry_bomb"));
+        GameObject bomb = GameObject.Instantiate(GameController.instance.getPrefab("cherry_bomb"));
         bomb.transform.parent = this.transform.parent;
         bomb.transform.localPosition = this.transform.localPosition+new Vector3(0, 60, 0);
-        cherryBomb = (CherryBomb)bomb.GetComponent<CherryBomb>();
+        cherryBomb = bomb.GetComponent<CherryBomb>();
         cherryBomb.init(this.level, this.fast);
         cherryBomb.moveDirection = DogController.DIRECTION.UP;
         cherryBomb.cupcake = this;
@@ -126,7 +126,7 @@ public class Cupcake : EntityOnPath {
         createTimer = 0;
         readyToThrowTimer = 0;
         this.GetComponent<SpriteRenderer>().sprite = sprites[21];
-        PAUSE_TIME = (int)(this.speed*100);
+        pauseTime = (int)(this.speed*100);
     }
 
     public void deactivate(){

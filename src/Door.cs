@@ -126,15 +126,15 @@ public class Door : Tile {
 						doorTiles[i].transform.localPosition += new Vector3(0, -3, 0);
 					}
 					// check for collision
-					Vector2 sp = Vector2.zero;
+					Vector2 hitPoint = Vector2.zero;
 					DogController d = GameController.instance.dog;
 					Rect r = new Rect(transform.position.x, transform.position.y, TILE_RESOLUTION, doorTiles.Count * TILE_RESOLUTION);
 					for (int i=0 ; i<d.bodyParts.Count ; i++)
 					{		
-						if (d.bodyParts[i].collisionWithRectangle(r, ref sp))
+						if (d.bodyParts[i].collisionWithRectangle(r, ref hitPoint))
 						{
 							// The dog is killed if any body part overlaps the closing door.
-							d.die(sp);
+							d.die(hitPoint);
 						}
 					}
 				}
@@ -150,14 +150,14 @@ public class Door : Tile {
 						doorTiles[i].transform.localPosition += new Vector3(3, 0, 0);
 					}
 					// check for collision
-					Vector2 sp = Vector2.zero;
+					Vector2 hitPoint = Vector2.zero;
 					DogController d = GameController.instance.dog;
 					Rect r = new Rect(transform.position.x, transform.position.y + TILE_RESOLUTION, doorTiles.Count * TILE_RESOLUTION, TILE_RESOLUTION);
 					for (int i=0 ; i<d.bodyParts.Count ; i++)
 					{		
-						if (d.bodyParts[i].collisionWithRectangle(r, ref sp))
+						if (d.bodyParts[i].collisionWithRectangle(r, ref hitPoint))
 						{
-							d.die(sp);
+							d.die(hitPoint);
 						}
 					}
 				}
@@ -243,8 +243,8 @@ public class Door : Tile {
 		tip.AddComponent<SpriteRenderer>();
 		tip.GetComponent<SpriteRenderer>().sprite = tipSprite;
 		tip.transform.parent = level.transform;
-		Quaternion quaternion = Quaternion.Euler(new Vector3(0, 0, rotation));
-		tip.transform.rotation = quaternion;
+		Quaternion tipRotation = Quaternion.Euler(new Vector3(0, 0, rotation));
+		tip.transform.rotation = tipRotation;
 		if (rotation==0){
 			// The tip goes one tile past the last linked piece. nbLoop counts the linked pieces.
 			tip.transform.position = new Vector3(transform.position.x, transform.position.y - (nbLoop+1) * TILE_RESOLUTION, transform.position.z);

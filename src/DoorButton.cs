@@ -29,10 +29,10 @@ public class DoorButton : MonoBehaviour {
 		}
 		// The hit box is inset by 2 units on each side, so the dog must really be on the button.
 		Rect r = new Rect(transform.position.x + 2, transform.position.y - 2, Tile.TILE_RESOLUTION -4, Tile.TILE_RESOLUTION - 4);
-		Vector2 sp = Vector2.zero;
+		Vector2 hitPoint = Vector2.zero;
 		for (int i=0 ; i<d.bodyParts.Count ; i++)
 		{		
-			if (d.bodyParts[i].collisionWithRectangle(r, ref sp))
+			if (d.bodyParts[i].collisionWithRectangle(r, ref hitPoint))
 			{
 				somethingOnTheButton = true;
 			}

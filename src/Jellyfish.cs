@@ -91,11 +91,11 @@ public class Jellyfish : MonoBehaviour {
 			// step, or turns fully at once while bouncing.
 			if(animateTimer/2 <= 6){
 				findDirection();
-				float angleDif = 12;
+				float easeDivisor = 12;
 				if(bounceTimer > 0){
-					angleDif = 1;
+					easeDivisor = 1;
 				}
-				angleRad += minimumAngle(targetAngleRad - angleRad)/angleDif;
+				angleRad += minimumAngle(targetAngleRad - angleRad)/easeDivisor;
 				float angle = angleRad*180/Mathf.PI - 90;
 				Quaternion rotation = Quaternion.Euler(new Vector3(0, 0, angle));
 				transform.rotation = rotation;
@@ -198,7 +198,7 @@ public class Jellyfish : MonoBehaviour {
 		float minDist = 10000;
 		Vector2 bestPoint = Vector2.zero;
 		for (int i = 0; i < d.bodyParts.Count; i++) {
-			Vector2 v = d.bodyParts[i].closestDistanceWithPoint(new Vector2(transform.position.x,transform.position.y));
+			Vector2 v = d.bodyParts[i].closestPointTo(new Vector2(transform.position.x,transform.position.y));
 			Vector2 dv = v - new Vector2(transform.position.x,transform.position.y);			
 			float dis = dv.magnitude;
 			if(dis < minDist){

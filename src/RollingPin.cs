@@ -35,10 +35,9 @@ public class RollingPin : EntityOnPath
     private void Start()
     {
         this.level = base.transform.parent.gameObject.GetComponent<Level>();
-        Transform ownTransform = base.transform;
         // Tile offsets are scaled by 20 world units per tile, so an offsetX of 1 shifts the pin 20
         // units left.
-        ownTransform.position += new Vector3((float)(-this.offsetX) * 20f, (float)(-this.offsetY) * 20f, 0f);
+        base.transform.position += new Vector3(-this.offsetX * Tile.TILE_RESOLUTION, -this.offsetY * Tile.TILE_RESOLUTION, 0f);
         // Forcing autoTrigger overrides any inspector value, so hasTriggered always starts true
         // here.
         this.autoTrigger = true;
@@ -101,12 +100,12 @@ public class RollingPin : EntityOnPath
         {
             // Distance from a path point in world units; y is added because local y grows opposite
             // to path y.
-            float num = new Vector2(base.transform.localPosition.x - (this.pathPoints[i].x - (float)this.offsetX) * 20f, base.transform.localPosition.y + (this.pathPoints[i].y + (float)this.offsetY) * 20f).magnitude;
-            if (num < 25f)
+            float distance = new Vector2(base.transform.localPosition.x - (this.pathPoints[i].x - this.offsetX) * Tile.TILE_RESOLUTION, base.transform.localPosition.y + (this.pathPoints[i].y + this.offsetY) * Tile.TILE_RESOLUTION).magnitude;
+            if (distance < 25f)
             {
                 // Speed falls linearly inside 25 units: at 10 units away with highSpeed 0.4 it is
                 // 0.4 - 0.6*0.4 = 0.16, floored at 0.1 so the pin never stalls.
-                this.speed = this.highSpeed - (25f - num) / 25f * this.highSpeed;
+                this.speed = this.highSpeed - (25f - distance) / 25f * this.highSpeed;
                 if (this.speed < 0.1f)
                 {
                     this.speed = 0.1f;
@@ -138,28 +137,28 @@ public class RollingPin : EntityOnPath
         {
             return;
         }
-        bool flag = false;
+        bool rollingBack = false;
         // Needs at least two path points; pathPoints[1] is read without a count check.
         if (this.originalDirection == EntityOnPath.DIRECTIONS.RIGHT || this.originalDirection == EntityOnPath.DIRECTIONS.LEFT)
         {
             if (this.pathPoints[1].x > this.pathPoints[0].x)
             {
-                flag = (this.currentPoint == 0);
+                rollingBack = (this.currentPoint == 0);
             }
             else
             {
-                flag = (this.currentPoint == 1);
+                rollingBack = (this.currentPoint == 1);
             }
         }
         else if (this.pathPoints[1].y < this.pathPoints[0].y)
         {
-            flag = (this.currentPoint == 0);
+            rollingBack = (this.currentPoint == 0);
         }
         else
         {
-            flag = (this.currentPoint == 1);
+            rollingBack = (this.currentPoint == 1);
         }
-        if (!flag)
+        if (!rollingBack)
         {
             // Frames advance at 1.3 per unit of speed, so slowing near turns also slows the roll.
             this.currentFrame += this.speed * 1.3f;
@@ -168,23 +167,22 @@ public class RollingPin : EntityOnPath
         {
             this.currentFrame -= this.speed * 1.3f;
         }
-        int num = (int)this.currentFrame;
-        if (num > 0)
+        int frame = (int)this.currentFrame;
+        if (frame > 0)
         {
-            num %= 64;
+            frame %= 64;
         }
-        if (num < 0)
+        if (frame < 0)
         {
             // Wraps negatives into 0..63: -1 gives 63, -64 gives 0, -65 gives 63.
-            num = 63 - (-num - 1) % 64;
+            frame = 63 - (-frame - 1) % 64;
         }
         // Steps back one frame if this slot has no sprite; index 0 must be set or this gives -1.
-        if (this.rollingSprites[num] == null)
+        if (this.rollingSprites[frame] == null)
         {
-            num--;
+            frame--;
         }
-        SpriteRenderer component = base.GetComponent<SpriteRenderer>();
-        component.sprite = this.rollingSprites[num];
+        base.GetComponent<SpriteRenderer>().sprite = this.rollingSprites[frame];
     }
 
     /// <summary>
@@ -198,15 +196,15 @@ public class RollingPin : EntityOnPath
         int i = this.yTile + 1;
         while (this.level.getTile(this.xTile, i) != null && this.level.getTile(this.xTile, i).go != null && this.level.getTile(this.xTile, i).go.GetComponent<RollingPin>() != null)
         {
-            RollingPin component = this.level.getTile(this.xTile, i).go.GetComponent<RollingPin>();
-            this.otherTiles.Add(component);
-            if (component.pathPoints.Count == 0)
+            RollingPin neighbour = this.level.getTile(this.xTile, i).go.GetComponent<RollingPin>();
+            this.otherTiles.Add(neighbour);
+            if (neighbour.pathPoints.Count == 0)
             {
                 for (int j = 0; j < this.pathPoints.Count; j++)
                 {
-                    component.pathPoints.Add(new Vector2(this.pathPoints[j].x, this.pathPoints[j].y + (float)(i - this.yTile)));
-                    component.originalDirection = this.originalDirection;
-                    component.highSpeed = this.highSpeed;
+                    neighbour.pathPoints.Add(new Vector2(this.pathPoints[j].x, this.pathPoints[j].y + (i - this.yTile)));
+                    neighbour.originalDirection = this.originalDirection;
+                    neighbour.highSpeed = this.highSpeed;
                 }
             }
             i++;
@@ -214,15 +212,15 @@ public class RollingPin : EntityOnPath
         i = this.yTile - 1;
         while (this.level.getTile(this.xTile, i) != null && this.level.getTile(this.xTile, i).go != null && this.level.getTile(this.xTile, i).go.GetComponent<RollingPin>() != null)
         {
-            RollingPin component2 = this.level.getTile(this.xTile, i).go.GetComponent<RollingPin>();
-            this.otherTiles.Add(component2);
-            if (component2.pathPoints.Count == 0)
+            RollingPin neighbour = this.level.getTile(this.xTile, i).go.GetComponent<RollingPin>();
+            this.otherTiles.Add(neighbour);
+            if (neighbour.pathPoints.Count == 0)
             {
                 for (int k = 0; k < this.pathPoints.Count; k++)
                 {
-                    component2.pathPoints.Add(new Vector2(this.pathPoints[k].x, this.pathPoints[k].y + (float)(i - this.yTile)));
-                    component2.originalDirection = this.originalDirection;
-                    component2.highSpeed = this.highSpeed;
+                    neighbour.pathPoints.Add(new Vector2(this.pathPoints[k].x, this.pathPoints[k].y + (i - this.yTile)));
+                    neighbour.originalDirection = this.originalDirection;
+                    neighbour.highSpeed = this.highSpeed;
                 }
             }
             i--;
@@ -231,15 +229,15 @@ public class RollingPin : EntityOnPath
         i = this.xTile + 1;
         while (this.level.getTile(i, this.yTile) != null && this.level.getTile(i, this.yTile).go != null && this.level.getTile(i, this.yTile).go.GetComponent<RollingPin>() != null)
         {
-            RollingPin component3 = this.level.getTile(i, this.yTile).go.GetComponent<RollingPin>();
-            this.otherTiles.Add(component3);
-            if (component3.pathPoints.Count == 0)
+            RollingPin neighbour = this.level.getTile(i, this.yTile).go.GetComponent<RollingPin>();
+            this.otherTiles.Add(neighbour);
+            if (neighbour.pathPoints.Count == 0)
             {
                 for (int l = 0; l < this.pathPoints.Count; l++)
                 {
-                    component3.pathPoints.Add(new Vector2(this.pathPoints[l].x + (float)(i - this.xTile), this.pathPoints[l].y));
-                    component3.originalDirection = this.originalDirection;
-                    component3.highSpeed = this.highSpeed;
+                    neighbour.pathPoints.Add(new Vector2(this.pathPoints[l].x + (i - this.xTile), this.pathPoints[l].y));
+                    neighbour.originalDirection = this.originalDirection;
+                    neighbour.highSpeed = this.highSpeed;
                 }
             }
             i++;
@@ -247,15 +245,15 @@ public class RollingPin : EntityOnPath
         i = this.xTile - 1;
         while (this.level.getTile(i, this.yTile) != null && this.level.getTile(i, this.yTile).go != null && this.level.getTile(i, this.yTile).go.GetComponent<RollingPin>() != null)
         {
-            RollingPin component4 = this.level.getTile(i, this.yTile).go.GetComponent<RollingPin>();
-            this.otherTiles.Add(component4);
-            if (component4.pathPoints.Count == 0)
+            RollingPin neighbour = this.level.getTile(i, this.yTile).go.GetComponent<RollingPin>();
+            this.otherTiles.Add(neighbour);
+            if (neighbour.pathPoints.Count == 0)
             {
                 for (int m = 0; m < this.pathPoints.Count; m++)
                 {
-                    component4.pathPoints.Add(new Vector2(this.pathPoints[m].x + (float)(i - this.xTile), this.pathPoints[m].y));
-                    component4.originalDirection = this.originalDirection;
-                    component4.highSpeed = this.highSpeed;
+                    neighbour.pathPoints.Add(new Vector2(this.pathPoints[m].x + (i - this.xTile), this.pathPoints[m].y));
+                    neighbour.originalDirection = this.originalDirection;
+                    neighbour.highSpeed = this.highSpeed;
                 }
             }
             i--;
