@@ -31,8 +31,8 @@ public class Background : MonoBehaviour {
 		}
 		// The visible width is estimated from the camera's normal orthographic size times the
 		// screen ratio. The 1.34 factor widens it.
-		float w = 1.34f * GlobalSettings.cameraZoomNormalSize * 2;
-		expandedWidth = w * GlobalSettings.screenRatio;
+		float expandedHeight = 1.34f * GlobalSettings.cameraZoomNormalSize * 2;
+		expandedWidth = expandedHeight * GlobalSettings.screenRatio;
 		currentRightSprite = sprites.Length - 2;
 		yPos = transform.position.y;
 	}

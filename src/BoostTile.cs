@@ -80,12 +80,12 @@ public class BoostTile : Tile {
 
 	bool dogonTop(){
 		DogController dog = GameController.instance.dog;
-		Vector2 by = Vector2.zero;
+		Vector2 hitPoint = Vector2.zero;
 
 		for(int i = 0; i < dog.bodyParts.Count; i++){
 			
 			// Samples a circle of radius 8, offset by (+10, -10) from the tile's position.
-			if(dog.bodyParts[i].collisionWithCircle( new Vector2(transform.position.x +10, transform.position.y - 10), 8, ref by)){ 
+			if(dog.bodyParts[i].collisionWithCircle( new Vector2(transform.position.x +10, transform.position.y - 10), 8, ref hitPoint)){ 
 				return true;
 			}
 

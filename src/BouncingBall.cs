@@ -74,7 +74,7 @@ public class BouncingBall : MonoBehaviour {
     void snapToTile()
     {
         Vector2 pos = GameController.getGridTilePosition(transform.position.x, transform.position.y);
-        transform.position = new Vector3((pos.x * 20) + 10, -pos.y * 20 - 10, transform.position.z);
+        transform.position = new Vector3((pos.x * Tile.TILE_RESOLUTION) + 10, -pos.y * Tile.TILE_RESOLUTION - 10, transform.position.z);
     }
 
     void FixedUpdate()

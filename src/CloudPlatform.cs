@@ -71,10 +71,10 @@ public class CloudPlatform : Tile
 					
 					particleSpeeds[i] *= 0.95f;
 					
-					SpriteRenderer sr = particles[i].GetComponent<Renderer>() as SpriteRenderer;
+					SpriteRenderer particleSr = particles[i].GetComponent<Renderer>() as SpriteRenderer;
 					
 					// particleSprites is indexed up to 5 (15/3), so it needs six entries.
-					sr.sprite = particleSprites[shrunkTimer/3];
+					particleSr.sprite = particleSprites[shrunkTimer/3];
 				}
 			}else if(shrunkTimer == 16){
 			
@@ -126,12 +126,12 @@ public class CloudPlatform : Tile
 		{
 			for(int j = 0; j < GameController.getLevel(indexLevel).mines.Count; j++)
 			{
-				Vector2 temp = GameController.getGridTilePosition(GameController.getLevel(indexLevel).mines[j].transform.position.x,GameController.getLevel(indexLevel).mines[j].transform.position.y);
+				Vector2 mineCell = GameController.getGridTilePosition(GameController.getLevel(indexLevel).mines[j].transform.position.x,GameController.getLevel(indexLevel).mines[j].transform.position.y);
 				// A mine shares a cloud's cell when the cloud sits at gridX*20 and -gridY*20; such
 				// mines have their colliders disabled until the cloud disappears.
-				if(GameController.getLevel(indexLevel).clouds[i].transform.position.x == temp.x*20)
+				if(GameController.getLevel(indexLevel).clouds[i].transform.position.x == mineCell.x*Tile.TILE_RESOLUTION)
 				{
-					if(GameController.getLevel(indexLevel).clouds[i].transform.position.y == -temp.y*20)
+					if(GameController.getLevel(indexLevel).clouds[i].transform.position.y == -mineCell.y*Tile.TILE_RESOLUTION)
 					{
 						GameController.getLevel(indexLevel).clouds[i].spike = GameController.getLevel(indexLevel).mines[j];
 						GameController.getLevel(indexLevel).mines[j].GetComponent<Collider2D>().enabled = false;

@@ -21,7 +21,7 @@ public class DiceBlade : EntityOnPath {
 	
 	public override void FixedUpdate () {
         // The blade cycles three sprites every two ticks, even while frozen; only movement stops.
-        spriteRenderer.sprite = bladeSprites[(int)((GameController.instance.timer/2) % 3)];
+        spriteRenderer.sprite = bladeSprites[(GameController.instance.timer/2) % 3];
         if(GameController.instance.frozen){
             return;
         }

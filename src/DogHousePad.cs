@@ -130,14 +130,14 @@ public class DogHousePad : Tile {
 	}
 	
 	// this method is called in Level start method to allow checkpoint continuity between levels
-	public void setActivated (bool a) {
-		activated = a;
+	public void setActivated (bool isActivated) {
+		activated = isActivated;
 		Level level = transform.parent.gameObject.GetComponent<Level>();
 		SpriteRenderer sr=null;
 		if (level.dogHouse) {
 			sr = level.dogHouse.GetComponent<Renderer>() as SpriteRenderer;
 			// sr is set only when dogHouse exists, so the inner else branch can never run.
-			if (a) {
+			if (isActivated) {
 				if (level.dogHouse!=null) {
 					sr.sprite = doghouseSrites[doghouseSrites.Length-1];
 				}
@@ -152,9 +152,9 @@ public class DogHousePad : Tile {
 	}
 
 	public override void onSwitch () {
-		Level level = GameController.getCurrentLevel();
-		if (level.dogHousePad) {
-			level.dogHousePad.dogLanded();
+		Level currentLevel = GameController.getCurrentLevel();
+		if (currentLevel.dogHousePad) {
+			currentLevel.dogHousePad.dogLanded();
 			GameController.instance.dog.barkingTimer = 1;
 		}
 	}

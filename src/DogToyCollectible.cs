@@ -19,8 +19,8 @@ public class DogToyCollectible : Tile {
 		// This shifts the toy half a tile right and half a tile down, which centres it on its
 		// tile.
 		transform.position += new Vector3(round(Tile.TILE_RESOLUTION / 2), -round(Tile.TILE_RESOLUTION / 2), 0);
-		ChallengeController level = transform.parent.GetComponent<ChallengeController>();
-		level.dogToy = this;
+		ChallengeController challenge = transform.parent.GetComponent<ChallengeController>();
+		challenge.dogToy = this;
 	}
 
 	public void init (int index) {
@@ -48,12 +48,12 @@ public class DogToyCollectible : Tile {
 				// steps. Particles start 20 units out and move outward at 3.6 times the unit
 				// direction.
 				starParticleAngle -=30;
-				Vector2 pos = new Vector2(Mathf.Cos(starParticleAngle * Mathf.PI / 180), Mathf.Sin(starParticleAngle * Mathf.PI / 180));
-				Vector3 posGlobal = transform.position + new Vector3(pos.x * 20, pos.y * 20, 0.5f);
-				GameObject p = Particles.getSharedInstance().addParticle(Particles.getSharedInstance().starParticles, 0, posGlobal , null);
-				if (p!=null) {
-					p.GetComponent<AnimatedParticle>().reset();
-					p.GetComponent<AnimatedParticle>().setLinearVelocity(pos * 3.6f);
+				Vector2 direction = new Vector2(Mathf.Cos(starParticleAngle * Mathf.PI / 180), Mathf.Sin(starParticleAngle * Mathf.PI / 180));
+				Vector3 posGlobal = transform.position + new Vector3(direction.x * 20, direction.y * 20, 0.5f);
+				GameObject particle = Particles.getSharedInstance().addParticle(Particles.getSharedInstance().starParticles, 0, posGlobal , null);
+				if (particle!=null) {
+					particle.GetComponent<AnimatedParticle>().reset();
+					particle.GetComponent<AnimatedParticle>().setLinearVelocity(direction * 3.6f);
 				}
 			}
 		}
@@ -123,8 +123,8 @@ public class DogToyCollectible : Tile {
 	{
 		int count = 0;
 		// Toy indices 0..14 are counted. Indices outside that range are never included.
-		for (int toy=0 ; toy < 15 ; toy++) {
-			if ( getToyCollected(toy) ) {
+		for (int index=0 ; index < 15 ; index++) {
+			if ( getToyCollected(index) ) {
 				count ++;
 			}
 		}

@@ -19,7 +19,7 @@ public class Ending : MonoBehaviour
 	private void Start()
 	{
 		// Percent of 412 gems collected, capped at 100; e.g. 206 gives 50.
-		percentGems = (float)GameController.totalGemsCollected / 412f * 100;
+		percentGems = (float)GameController.totalGemsCollected / GameController.totalGemsInGame * 100;
 		if(percentGems > 100)
 		{
 			percentGems = 100;

@@ -114,15 +114,15 @@ public class EntityOnPath : MonoBehaviour {
 			else if (this is Sparkler) {
 				radiusCollision = Tile.TILE_RESOLUTION * 0.55f;
 			}
-			DogController d = GameController.instance.dog;
-			if (d) {
+			DogController dog = GameController.instance.dog;
+			if (dog) {
 				Vector2 center = new Vector2(transform.position.x, transform.position.y);
-				Vector2 sp = Vector2.zero;
-				for (int i=0 ; i<d.bodyParts.Count ; i++)
+				Vector2 hitPoint = Vector2.zero;
+				for (int i=0 ; i<dog.bodyParts.Count ; i++)
 				{		
-					if (d.bodyParts[i].collisionWithCircle(center, radiusCollision, ref sp))
+					if (dog.bodyParts[i].collisionWithCircle(center, radiusCollision, ref hitPoint))
 					{
-						d.die(sp);
+						dog.die(hitPoint);
 					}
 				}
 			}

@@ -32,29 +32,29 @@ public class Flame : MonoBehaviour {
 		}
 		else {
 			sr.enabled = true;
-			int i = timer - 71;
+			int litTick = timer - 71;
 			// For the first 2 ticks the ignition frame is shown and the collider is turned on.
-			if (i < 2) {
+			if (litTick < 2) {
 				sr.sprite = sprites[0];
 				collider.enabled = true;
 			}
-			else if (i <= 66) {
-				sr.sprite = sprites[i%2 + 1];
+			else if (litTick <= 66) {
+				sr.sprite = sprites[litTick%2 + 1];
 			}
 			else {
 				// Ticks 67..68 use frames 3 and 4, so sprites needs at least 5 entries.
-				sr.sprite = sprites[i  - 67 + 3];
+				sr.sprite = sprites[litTick  - 67 + 3];
 				collider.enabled = false;
 			}
 			// check if dog is underneath (only when flame is on)
-			if (i >= 2) {
-				DogController d = GameController.instance.dog;
-				Vector2 sp = Vector2.zero;
-				for (int j = 0 ; j<d.bodyParts.Count ; j++)
+			if (litTick >= 2) {
+				DogController dog = GameController.instance.dog;
+				Vector2 hitPoint = Vector2.zero;
+				for (int j = 0 ; j<dog.bodyParts.Count ; j++)
 				{		
-					if (d.bodyParts[j].collisionWithCircle(new Vector2(xPos + level.transform.position.x + Tile.TILE_RESOLUTION  / 2, yPos - Tile.TILE_RESOLUTION / 2), Tile.TILE_RESOLUTION  / 2, ref sp))
+					if (dog.bodyParts[j].collisionWithCircle(new Vector2(xPos + level.transform.position.x + Tile.TILE_RESOLUTION  / 2, yPos - Tile.TILE_RESOLUTION / 2), Tile.TILE_RESOLUTION  / 2, ref hitPoint))
 					{
-						d.die(sp);
+						dog.die(hitPoint);
 					}
 				}
 			}

@@ -23,13 +23,13 @@ public class FlameBox : MonoBehaviour {
 			sr.sprite = sprites[0];
 		}
 		else {
-			int i = timer - 70;
-			if (i < 2) {
+			int litTick = timer - 70;
+			if (litTick < 2) {
 				// Only the current level plays the sound, on the first ignition tick.
-				if (i == 0 && level==GameController.getCurrentLevel()) {
+				if (litTick == 0 && level==GameController.getCurrentLevel()) {
 					SoundManager.getInstance().playSound("flame", 0.8f, false);
 				}
-				sr.sprite = sprites[i+1];
+				sr.sprite = sprites[litTick+1];
 				ignition.SetActive(true);
 				// The ignition object is shown only on tick 70 and hidden again on tick 71.
 				if (timer==71) {
@@ -37,7 +37,7 @@ public class FlameBox : MonoBehaviour {
 				}
 			}
 			else {
-				sr.sprite = sprites[i%2 + 3];
+				sr.sprite = sprites[litTick%2 + 3];
 			}
 		}
 	}

@@ -76,17 +76,17 @@ public class FlipTile : Tile
 		{
 			Vector2 pos = new Vector2(transform.position.x, transform.position.y);
 			Vector2 junk = Vector2.zero;
-			bool b = false;
+			bool bodyOnStrip = false;
 			for(int i = 0; i < dog.bodyParts.Count; ++i)
 			{
 				// Probe strip is 8 wide centred on the tile's x and 20 tall from its y upward.
 				if(dog.bodyParts[i].collisionWithRectangle(new Rect(pos.x - 4, pos.y, 8-0, 20), ref junk))
 				{
-					b = true;
+					bodyOnStrip = true;
 					break;
 				}
 			}
-			if(!b)
+			if(!bodyOnStrip)
 			{
 				state = STATE.HEAD_BEFORE;
 			}
@@ -152,18 +152,18 @@ public class FlipTile : Tile
 		{
 			openDirection = dir;
 			SoundManager.getInstance().playSound("flip_tile", 1, false);
-			Vector3 s = transform.localScale;
+			Vector3 scale = transform.localScale;
 			// Scale sign records which side it opened toward; any non-right direction mirrors it
 			// to -1.
 			if(openDirection == DogController.DIRECTION.RIGHT)
 			{
-				s.x = 1;
+				scale.x = 1;
 			}
 			else
 			{
-				s.x = -1;
+				scale.x = -1;
 			}
-			transform.localScale = s;
+			transform.localScale = scale;
 			state = STATE.HEAD_PAST;
 			dogLength = dog.getTotalLength();
 		}

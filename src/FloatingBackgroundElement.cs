@@ -30,17 +30,17 @@ public class FloatingBackgroundElement : MonoBehaviour
 	private void FixedUpdate()
 	{
 		timer++;
-		float val = 0;
+		float bobOffset = 0;
 		if(index % 2 == 0)
 		{
 			// Even and odd indices swing in opposite phase, each by ±2 units, one cycle every
 			// about 126 ticks.
-			val = -Mathf.Cos(timer / 20.0f) * 2.0f;
+			bobOffset = -Mathf.Cos(timer / 20.0f) * 2.0f;
 		}
 		else
 		{
-			val = Mathf.Cos(timer / 20.0f) * 2.0f;
+			bobOffset = Mathf.Cos(timer / 20.0f) * 2.0f;
 		}
-		transform.position = new Vector3(transform.position.x, startPosY + val, transform.position.z);
+		transform.position = new Vector3(transform.position.x, startPosY + bobOffset, transform.position.z);
 	}
 }

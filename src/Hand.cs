@@ -132,29 +132,25 @@ public class Hand : MonoBehaviour {
 		// Velocity after a bounce picks the quadrant; zero counts as positive, so a stopped hand
 		// goes up-right. setMotion then restores full speed on both axes.
 		if (body.velocity.x >= 0 && body.velocity.y < 0) {	
-			Quaternion rotation = Quaternion.Euler(new Vector3(0, 0, 0));
-			transform.rotation = rotation;
+			transform.rotation = Quaternion.Euler(new Vector3(0, 0, 0));
 			direction = DIRECTION.DOWN_RIGHT;		
 			setMotion();
 		}
 		
 		if (body.velocity.x >= 0 && body.velocity.y >= 0) {	
-			Quaternion rotation = Quaternion.Euler(new Vector3(0, 0, 90));
-			transform.rotation = rotation;
+			transform.rotation = Quaternion.Euler(new Vector3(0, 0, 90));
 			direction = DIRECTION.UP_RIGHT;		
 			setMotion();
 		}
 
 		if (body.velocity.x < 0 && body.velocity.y < 0) {	
-			Quaternion rotation = Quaternion.Euler(new Vector3(0, 0, -90));
-			transform.rotation = rotation;			
+			transform.rotation = Quaternion.Euler(new Vector3(0, 0, -90));			
 			direction = DIRECTION.DOWN_LEFT;		
 			setMotion();
 		}
 		
 		if (body.velocity.x < 0 && body.velocity.y >= 0) {	
-			Quaternion rotation = Quaternion.Euler(new Vector3(0, 0, 180));
-			transform.rotation = rotation;
+			transform.rotation = Quaternion.Euler(new Vector3(0, 0, 180));
 			direction = DIRECTION.UP_LEFT;		
 			setMotion();
 		}		

@@ -34,8 +34,8 @@ public class Key : MonoBehaviour {
 			}
 			if(collectTimer <= 11){
 				keyCollect.SetActive(true);
-				SpriteRenderer sr1 = keyCollect.GetComponent<Renderer>() as SpriteRenderer;
-				sr1.sprite = collectSprites[collectTimer-1];
+				SpriteRenderer collectRenderer = keyCollect.GetComponent<Renderer>() as SpriteRenderer;
+				collectRenderer.sprite = collectSprites[collectTimer-1];
 			}
 			if(collectTimer == 12){
 				keyCollect.SetActive(false);
@@ -48,11 +48,11 @@ public class Key : MonoBehaviour {
 			spriteIndex = 6;
 		spriteRenderer.sprite = sprites [spriteIndex];
 
-		Vector2 d;
-		d = new Vector2();
-		d.x = GameController.instance.dog.transform.position.x - transform.position.x;
-		d.y = GameController.instance.dog.transform.position.y - transform.position.y;		
-		float sqrMagnitude = d.SqrMagnitude ();
+		Vector2 toDog;
+		toDog = new Vector2();
+		toDog.x = GameController.instance.dog.transform.position.x - transform.position.x;
+		toDog.y = GameController.instance.dog.transform.position.y - transform.position.y;		
+		float sqrMagnitude = toDog.SqrMagnitude ();
 		
 		// 289 is 17 squared, so the key is collected within 17 units of the dog.
 		if (sqrMagnitude < 289) {			

@@ -27,14 +27,14 @@ public class PipeEnd : MonoBehaviour
 
 	}
 
-	public void assignTile(int xT, int yT, int r)
+	public void assignTile(int xT, int yT, int rotation)
 	{
 		xTile = xT;
 		
 		yTile = yT;
 		
 		// rotation is an angle
-		switch(r)
+		switch(rotation)
 		{
 		case 0:
 			direction = DogController.DIRECTION.LEFT;
@@ -55,28 +55,28 @@ public class PipeEnd : MonoBehaviour
 	{
 		// Tile origin in world units at 20 per tile, y down; the offset picks the cell edge the
 		// dog exits from.
-		Vector2 os = new Vector2(xTile * 20, -yTile * 20);
+		Vector2 tileOrigin = new Vector2(xTile * 20, -yTile * 20);
 
-		Vector2 ex = Vector2.zero;
+		Vector2 exitOffset = Vector2.zero;
 
 		if (direction == DogController.DIRECTION.LEFT)
 		{
-			ex = new Vector2(10, -20);
+			exitOffset = new Vector2(10, -20);
 		}
 		else if (direction == DogController.DIRECTION.RIGHT)
 		{
-			ex = new Vector2(10, 0);
+			exitOffset = new Vector2(10, 0);
 		}
 		else if (direction == DogController.DIRECTION.UP)
 		{
-			ex = new Vector2(0, -10);
+			exitOffset = new Vector2(0, -10);
 		}
 		else if (direction == DogController.DIRECTION.DOWN)
 		{
-			ex = new Vector2(20, -10);
+			exitOffset = new Vector2(20, -10);
 		}
 
-		return os + ex;
+		return tileOrigin + exitOffset;
 	}
 
 	public void setTimerVisible(bool visible)

@@ -43,28 +43,28 @@ public class Sparkler : EntityOnPath {
 		
 		List<Vector2> pathPointsToBuild = new List<Vector2>();
 		if(orientation == ORIENTATION.UP || orientation == ORIENTATION.DOWN) {
-			int j = yTile;
+			int row = yTile;
 			int safety = 0;
 			int max = 0, min = 10000;
-			Level.TILE t = level.getTile(xTile,j);
+			Level.TILE t = level.getTile(xTile,row);
 			//UPWARD
 			while(safety < 100 && t != null && t.flag == "sparkler stick"){
-				stickTiles.Add(level.getTile(xTile,j).go);
-				if(j > max) max = j;
-				if(j < min) min = j;
-				j++;
-				t = level.getTile(xTile,j);
+				stickTiles.Add(level.getTile(xTile,row).go);
+				if(row > max) max = row;
+				if(row < min) min = row;
+				row++;
+				t = level.getTile(xTile,row);
 			}
 			//DOWNWARD
-			j = yTile-1;
+			row = yTile-1;
 			safety = 0;
-			t = level.getTile(xTile,j);
+			t = level.getTile(xTile,row);
 			while(safety < 100 && t != null && t.flag == "sparkler stick"){
-				stickTiles.Add(level.getTile(xTile,j).go);
-				if(j > max) max = j;
-				if(j < min) min = j;
-				j--;
-				t = level.getTile(xTile,j);
+				stickTiles.Add(level.getTile(xTile,row).go);
+				if(row > max) max = row;
+				if(row < min) min = row;
+				row--;
+				t = level.getTile(xTile,row);
 			}
 			// Point order sets where travel begins: UP starts at the lowest stick tile, DOWN at
 			// the highest. Example: sticks at rows 3..6 with UP give points (xTile, 3) then
@@ -77,28 +77,28 @@ public class Sparkler : EntityOnPath {
 				pathPointsToBuild.Add(new Vector2(xTile + .5f + stickOffset.x, min + .5f + stickOffset.y));
 			}
 		}else if (orientation == ORIENTATION.LEFT || orientation == ORIENTATION.RIGHT) {
-			int j = xTile;
+			int column = xTile;
 			int safety = 0;
 			int max = 0, min = 10000;
-			Level.TILE t = level.getTile(j,yTile);
+			Level.TILE t = level.getTile(column,yTile);
 			//RIGHT
 			while(safety < 100 && t != null && t.flag == "sparkler stick"){
-				stickTiles.Add(level.getTile(j,yTile).go);
-				if(j > max) max = j;
-				if(j < min) min = j;
-				j++;
-				t = level.getTile(j,yTile);
+				stickTiles.Add(level.getTile(column,yTile).go);
+				if(column > max) max = column;
+				if(column < min) min = column;
+				column++;
+				t = level.getTile(column,yTile);
 			}
 			//LEFT
-			j = xTile-1;
+			column = xTile-1;
 			safety = 0;
-			t = level.getTile(j, yTile);
+			t = level.getTile(column, yTile);
 			while(safety < 100 && t != null && t.flag == "sparkler stick"){
-				stickTiles.Add(level.getTile(j,yTile).go);
-				if(j > max) max = j;
-				if(j < min) min = j;
-				j--;
-				t = level.getTile(j, yTile);
+				stickTiles.Add(level.getTile(column,yTile).go);
+				if(column > max) max = column;
+				if(column < min) min = column;
+				column--;
+				t = level.getTile(column, yTile);
 			}
 			// RIGHT starts at the largest column, LEFT at the smallest.
 			if(orientation == ORIENTATION.RIGHT) {
@@ -124,14 +124,13 @@ public class Sparkler : EntityOnPath {
 		// Roughly one step in 18 spawns a sparkle 10 to 18 units from the centre at a random angle
 		// and turns it to that angle. addParticle can return null, so the setup is guarded.
 		if(UnityEngine.Random.Range(0,18) == 0) {
-			int i = UnityEngine.Random.Range(0,2);
+			int sparkleIndex = UnityEngine.Random.Range(0,2);
 			float angle = UnityEngine.Random.Range(0f,360f);
 			float offset = UnityEngine.Random.Range(10f,18f);
-			GameObject particle = Particles.getSharedInstance().addParticle(Particles.getSharedInstance().sparkleParticles, i, transform.position + new Vector3(-Mathf.Sin(angle * Mathf.PI/180) * offset, Mathf.Cos(angle * Mathf.PI/180) * offset, -.5f), transform);
+			GameObject particle = Particles.getSharedInstance().addParticle(Particles.getSharedInstance().sparkleParticles, sparkleIndex, transform.position + new Vector3(-Mathf.Sin(angle * Mathf.PI/180) * offset, Mathf.Cos(angle * Mathf.PI/180) * offset, -.5f), transform);
 			if(particle != null){
 				particle.GetComponent<AnimatedParticle>().reset();
-				Quaternion quaternion = Quaternion.Euler(new Vector3(0, 0, angle));
-				particle.transform.rotation = quaternion;
+				particle.transform.rotation = Quaternion.Euler(new Vector3(0, 0, angle));
 			}	
 		}
 		updateStickColor();
@@ -147,13 +146,13 @@ public class Sparkler : EntityOnPath {
 		for(int i = 0; i < stickTiles.Count; i++) {
 			float posX = 1000;
 			if(orientation == ORIENTATION.UP) {
-				posX = (transform.position.y - stickTiles[i].transform.position.y) / 20;
+				posX = (transform.position.y - stickTiles[i].transform.position.y) / Tile.TILE_RESOLUTION;
 			}else if(orientation == ORIENTATION.DOWN) {
-				posX = -(transform.position.y - stickTiles[i].transform.position.y) / 20;
+				posX = -(transform.position.y - stickTiles[i].transform.position.y) / Tile.TILE_RESOLUTION;
 			}else if(orientation == ORIENTATION.RIGHT) {
-				posX = (transform.position.x - stickTiles[i].transform.position.x) / 20;
+				posX = (transform.position.x - stickTiles[i].transform.position.x) / Tile.TILE_RESOLUTION;
 			}else if(orientation == ORIENTATION.LEFT) {
-				posX = -(transform.position.x - stickTiles[i].transform.position.x) / 20;
+				posX = -(transform.position.x - stickTiles[i].transform.position.x) / Tile.TILE_RESOLUTION;
 			}
 			stickTiles[i].GetComponent<SpriteRenderer>().material.SetFloat("_PosX", posX);
 		}

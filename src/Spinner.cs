@@ -11,7 +11,7 @@ public class Spinner : EntityOnPath {
 	// Use this for initialization
 
 	void Start () {
-		level = (transform.parent.gameObject.GetComponent<Level>() as Level);
+		level = transform.parent.gameObject.GetComponent<Level>();
 		spriteRenderer = GetComponent<Renderer>() as SpriteRenderer;
 		// Moves half a tile (10, -10) so the spinner sits on its tile centre.
 		transform.Translate(new Vector2(10, -10));

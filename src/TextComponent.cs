@@ -33,9 +33,9 @@ public class TextComponent : MonoBehaviour
 				glyph.transform.localPosition = new Vector3(i * spacing, 0, 0);
 				glyph.transform.localScale = new Vector3(1, 1, 1);
 			}
-			GameObject g = transform.GetChild(i).gameObject;
-			g.SetActive(true);
-			SpriteRenderer sr = g.GetComponent<SpriteRenderer>();
+			GameObject glyphObject = transform.GetChild(i).gameObject;
+			glyphObject.SetActive(true);
+			SpriteRenderer sr = glyphObject.GetComponent<SpriteRenderer>();
 			sr.sprite = glyphs[CHARACTERS.IndexOf(s[i])];
 			sr.color = tint;
 		}

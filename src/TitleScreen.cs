@@ -64,11 +64,11 @@ public class TitleScreen : MonoBehaviour {
 		scale.x = 106.0f * GlobalSettings.screenRatio * 2f / 50f;
 		darkenBackground.transform.localScale = scale;
 
-		BoxCollider2D cc = playButton.GetComponent<BoxCollider2D>();
+		BoxCollider2D playCollider = playButton.GetComponent<BoxCollider2D>();
 		// Half the gap between a 400-unit layout and the visible width; at width 300 the collider
 		// moves 50 + 30 units left.
 		float pushDist = (400f - 106.0f * GlobalSettings.screenRatio * 2f) / 2f;
-		cc.offset = new Vector3(-pushDist - 30, -14, 0);
+		playCollider.offset = new Vector3(-pushDist - 30, -14, 0);
 	}
 
 	private void FixedUpdate(){

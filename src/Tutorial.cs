@@ -118,7 +118,7 @@ public class Tutorial : MonoBehaviour {
 
 		// *** UPDATE LINE GRAPHICS ***
 		Vector3 scale = lineMid.transform.localScale;
-		scale.y = (float)(lineLength);
+		scale.y = lineLength;
 		scale.x = 1f;
 		lineMid.transform.localScale = scale;
 		// The end cap sits at the tip of the stretched mid piece.
@@ -135,20 +135,16 @@ public class Tutorial : MonoBehaviour {
 		
 		// ** REORIENTATE THE LINE **
 		if (dir == DIRECTION.UP){
-			Quaternion q = Quaternion.Euler(new Vector3(0f, 0f, 0f));
-			line.transform.rotation = q;
+			line.transform.rotation = Quaternion.Euler(new Vector3(0f, 0f, 0f));
 		}
 		if (dir == DIRECTION.RIGHT){
-			Quaternion q = Quaternion.Euler(new Vector3(0f, 0f, -90f));
-			line.transform.rotation = q;
+			line.transform.rotation = Quaternion.Euler(new Vector3(0f, 0f, -90f));
 		}
 		if (dir == DIRECTION.DOWN){
-			Quaternion q = Quaternion.Euler(new Vector3(0f, 0f, 180f));
-			line.transform.rotation = q;
+			line.transform.rotation = Quaternion.Euler(new Vector3(0f, 0f, 180f));
 		}
 		if (dir == DIRECTION.LEFT){
-			Quaternion q = Quaternion.Euler(new Vector3(0f, 0f, 90f));
-			line.transform.rotation = q;
+			line.transform.rotation = Quaternion.Euler(new Vector3(0f, 0f, 90f));
 		}
 	}
 

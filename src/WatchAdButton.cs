@@ -29,16 +29,16 @@ public class WatchAdButton : MonoBehaviour {
 					{
 						// Looked up when the result arrives, since the scene may have changed
 						// during the ad; skipped and failed both count as not watched.
-						AdListener al = (AdListener)FindObjectOfType(typeof(AdListener));
+						AdListener listener = (AdListener)FindObjectOfType(typeof(AdListener));
 						switch (result){
 							case ShowResult.Finished:
-						 		al.VideoWatched();
+						 		listener.VideoWatched();
 						 		break;
 						 	case ShowResult.Skipped:
-						   		al.VideoNotWatched();
+						   		listener.VideoNotWatched();
 						   		break;
 						 	case ShowResult.Failed:
-						   		al.VideoNotWatched();
+						   		listener.VideoNotWatched();
 						   		break;
 						}
 					}
