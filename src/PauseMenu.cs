@@ -44,7 +44,7 @@ public class PauseMenu : MonoBehaviour
 		}
 		if(musicButton.isPressed())
 		{
-			Settings.toggleMusic(GameController.inChallenge ? "music_challenge" : "music_game");
+			Settings.toggleMusic(SoundManager.getInstance().lastMusicAsked);
 			updateButtons();
 		}
 		if(soundButton.isPressed())

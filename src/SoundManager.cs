@@ -20,6 +20,8 @@ public class SoundManager : MonoBehaviour {
 	private float musicTargetVolume = 1.0f;
 	private float musicVolumeChangeValue = 0.15f;
 	public bool musicIsPlaying = false;
+	// the music last asked for, even while music is off
+	public string lastMusicAsked;
 	
 	public static SoundManager instance;
 
@@ -216,6 +218,7 @@ public class SoundManager : MonoBehaviour {
 
 	public bool playMusic(string musicName, float v = 0.9f, float startTime = 0)
 	{
+		lastMusicAsked = musicName;
 		if (musicEnabled == 0)
 		{
 			return false;

@@ -102,10 +102,14 @@ public class TitleSettingsTests : GameTest
 		Assert.Empty(Player.errors);
 	}
 
-	// Sound and music turned off in the settings stay silent into the game.
+	// Sound and music turned off in the settings stay silent into the game, here the boss level; music turned back on
+	// once the fight has begun plays the boss music.
 	[Fact]
 	public void SoundAndMusicOffSilenceTheGame()
 	{
+		PlayerPrefs.SetInt("last cp", 49);
+		PlayerPrefs.SetInt("cp49", 2);
+		PlayerPrefs.SetInt("has seen tutorial", 1);
 		Load("TitleScreen");
 		// A name missing from the tables plays nothing.
 		SoundManager.getInstance().playSound("no such sound");
@@ -116,6 +120,8 @@ public class TitleSettingsTests : GameTest
 		Do("tap play\nframes 150");
 		Assert.Equal("Game", Application.loadedLevelName);
 		Assert.DoesNotContain("[audio]", since(mark));
+		Do("key right\nframes 120\ntap cog\ntap music");
+		Assert.Contains("[audio] music_boss", since(mark));
 		Assert.Empty(Player.errors);
 	}
 
